@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Location = Volcanoes.DataContracts.Location;
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace Volcanoes.Shared.Android.Helpers
+{
+    /// <summary>
+    /// Keeps the device's watched places in memory and in preferences, along with a changed flag
+    /// that drives the server sync.
+    /// </summary>
+    public static class LocationHelper
+    {
+        static List<Location> _locations;
+        static bool _hasChanges = false;
+		private static DateTime _dateSync = DateTime.MinValue;
+		private const int SyncFrequencyInSeconds = 1;
+		private const float Delta = 0.001f;
+
+		/// <summary>
+		/// Loads the stored places and flag first, so a change left unsent by a previous run is
+		/// sent right away and then checked every second.
+		/// </summary>
+		static LocationHelper()
+        {
+            GetLocationsFromSettings();
+			SendLocationsToServer();
+ 			InitSyncTimer();
+		}
+
+		static void InitSyncTimer()
+		{
+			var timerSync = new System.Timers.Timer
+			{
+				Interval = SyncFrequencyInSeconds * 1000
+			};
+			// The timer runs on a pool thread, so it reads the list while UI code may be changing
+			// it.
+			timerSync.Elapsed += (sender, e) =>
+			{
+				SendLocationsToServer();
+			};
+			timerSync.Enabled = true;
+		}
+
+		public static List<Location>Locations
+        {
+            get
+            {
+                if (_locations != null) return _locations;
+                GetLocationsFromSettings();
+                return _locations;
+            }
+            set
+            {
+                _locations = value;
+                _hasChanges = SaveLocationsToSettings();
+            }
+        }
+
+        public static async Task<bool> AddLocation(Location location)
+        {
+            if (location == null)
+                return false;
+
+            if (_locations == null)
+                GetLocationsFromSettings();
+
+            foreach (var l in _locations)
+            {
+                // A place within 0.001 degrees of an existing one in both latitude and longitude
+                // counts as a duplicate and is not added.
+                if (Math.Abs(l.Latitude - location.Latitude) < Delta &&
+                    Math.Abs(l.Longitude - location.Longitude) < Delta)
+                    return false;
+            }
+
+            if (string.IsNullOrEmpty(location.Name))
+            {
+                // Places with no name are named by reverse geocoding from their coordinates before
+                // they are saved.
+                location.Name = await BrilaVan.Utils.GeocodingHelper.GetLocationsByCoordinate(location.Latitude, location.Longitude);
+            }
+
+            _locations.Add(location);
+            // The changed flag is set from whether the save succeeded, so a failed save also
+            // leaves the place unsynced.
+            _hasChanges = SaveLocationsToSettings();
+            return _hasChanges;
+        }
+        public static bool RemoveLocationAt(int idx)
+        {
+            if (idx < 0 || idx >= Locations.Count)
+                return false;
+
+            Locations.RemoveAt(idx);
+            _hasChanges = SaveLocationsToSettings();
+            return _hasChanges;
+        }
+        public static bool ClearLocations()
+        {
+            // An empty or unloaded list returns true without saving.
+            if (_locations == null || _locations.Count == 0)
+                return true;
+
+            _locations.Clear();
+            _hasChanges = SaveLocationsToSettings();
+            return _hasChanges;
+        }
+		public static void SetChanges()
+		{
+			_hasChanges = true;
+		}
+
+		public static bool SaveLocationsToSettings()
+        {
+            string jsonLocations = JsonConvert.SerializeObject(_locations);
+
+			return (
+			    Settings.SetSetting("Locations", jsonLocations) &&
+			    Settings.SetSetting("LocationsSyncDate", _dateSync) &&
+			    Settings.SetSetting("LocationsHasChanges", _hasChanges));
+		}
+
+        /// <summary>
+        /// Fills the existing list in place, so references taken earlier stay valid. A parse
+        /// failure is swallowed, which leaves whatever had been loaded up to that point.
+        /// </summary>
+        static bool GetLocationsFromSettings()
+        {
+            if (_locations == null)
+                _locations = new List<Location>();
+
+            try
+            {
+                var jsonLocations = (string)Settings.GetSetting("Locations", typeof(string));
+
+                if (String.IsNullOrEmpty(jsonLocations))
+                {
+                    _locations.Clear();
+                }
+                else
+                {
+                    JsonConvert.PopulateObject(jsonLocations, _locations);
+                }
+            }
+            catch (Exception)
+            {
+            }
+
+            _dateSync = (DateTime)Settings.GetSetting("LocationsSyncDate", typeof(DateTime));
+            _hasChanges = (bool)Settings.GetSetting("LocationsHasChanges", typeof(bool));
+            return true;
+        }
+
+        private static async void SendLocationsToServer()
+        {
+            // The flag is cleared only after the upload completes, so a tick during the upload can
+            // send the list again.
+            if (!_hasChanges)
+                return;
+
+            var deviceToken = com.brilavan.utils.Setting.GetSetting("RegistrationId");
+			await Task.Run(() => TokenRegistrationHelper.UpdateLocationsForToken(deviceToken, _locations));
+
+			_hasChanges = false;
+			_dateSync = DateTime.Now;
+			SaveLocationsToSettings();
+		}
+    }
+}

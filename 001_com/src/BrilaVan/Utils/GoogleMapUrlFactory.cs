@@ -3,16 +3,6 @@ using Volcanoes.Shared;
 
 namespace BrilaVan.Utils
 {
-	public enum UrlType
-	{
-		Map,
-		Elevation,
-		Geocoding,
-		ReverseGeocoding,
-		Places,
-        TimeZone
-	} ;
-
 	public class GoogleMapsUrlFactory
 	{
 		private static bool _usePaidService = false;

@@ -84,7 +84,7 @@ namespace com.brilavan.volcanoes
                 return;
             }
             double dis = 0;
-            DistanceHelper.CurrentMeasurementUnit(MapFragment.UseNauticalMiles, distance, out dis);
+            DistanceHelper.CurrentMeasurementUnit(MapFragment.UseNauticalMiles, distance, ref dis);
 
             // Only negative values keep 2 decimals; positive ones are cut down to whole units, so
             // 12.9 shows as 12.

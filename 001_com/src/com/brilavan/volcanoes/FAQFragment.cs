@@ -9,6 +9,9 @@ using Android.Content;
 using Flurry.Analytics;
 using Android.Views;
 using com.brilavan.utils;
+using com.brilavan.volcanoes.Helpers;
+using BrilaVan.Utils;
+using Volcanoes;
 
 namespace com.brilavan.volcanoes
 {

@@ -7,6 +7,7 @@ using com.brilavan.utils;
 using com.brilavan.volcanoes.Helpers;
 using Volcanoes.Shared.Android;
 using Volcanoes.Shared.Android.Helpers;
+using LocationHelper = Volcanoes.Shared.Android.Helpers.LocationHelper;
 using Volcanoes.Shared.iOS;
 using Volcanoes.DataContracts;
 using Android.Text;

@@ -9,6 +9,7 @@ using com.brilavan.volcanoes.Helpers;
 using Volcanoes.DataContracts;
 using Volcanoes.Shared.Android;
 using Volcanoes.Shared.Android.Helpers;
+using LocationHelper = Volcanoes.Shared.Android.Helpers.LocationHelper;
 using Volcanoes.Shared.iOS;
 
 

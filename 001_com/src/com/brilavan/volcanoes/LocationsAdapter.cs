@@ -6,6 +6,7 @@ using Android.Widget;
 using com.brilavan.utils;
 using Volcanoes.DataContracts;
 using Volcanoes.Shared.Android.Helpers;
+using LocationHelper = Volcanoes.Shared.Android.Helpers.LocationHelper;
 
 namespace com.brilavan.volcanoes
 {

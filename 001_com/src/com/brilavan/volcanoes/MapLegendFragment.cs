@@ -12,7 +12,6 @@ using Android.Graphics;
 using com.brilavan.utils;
 using Android.Widget;
 using com.brilavan.volcanoes.Helpers;
-using com.brilavan.shared.services;
 
 namespace com.brilavan.volcanoes
 {

@@ -12,7 +12,7 @@ namespace com.brilavan.volcanoes
         public static string GetCurrentMeasurementUnitAsText(bool useNauticalmiles)
         {
             string strMeasure = MyApplication.AppContext.GetString(Resource.String.MeasurementUnitMiles);
-            if (BrilaVan.Utils.DistanceHelper.GetMeasurementUnits() == BrilaVan.Utils.MeasurementUnitsEnum.Kilometers)
+            if (BrilaVan.Utils.DistanceHelper.GetMeasurementUnits() == BrilaVan.Utils.MeasurementUnitsEnum.Metric)
                 strMeasure = MyApplication.AppContext.Resources.GetString(Resource.String.MeasurementUnitKiloMeters);
             if (useNauticalmiles)
                 strMeasure = MyApplication.AppContext.Resources.GetString(Resource.String.MeasurementUnitNauticalmiles);

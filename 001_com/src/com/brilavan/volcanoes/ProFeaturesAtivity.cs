@@ -167,7 +167,7 @@ namespace com.brilavan.volcanoes
 
                     // Kilometers are converted to the current unit and rounded. The stored value
                     // gets the new unit suffix, so the next pass parses it correctly.
-                    DistanceHelper.CurrentMeasurementUnit(useNauticalmiles, value2, out distanceInCurrenyMeasurementUnits);
+                    DistanceHelper.CurrentMeasurementUnit(useNauticalmiles, value2, ref distanceInCurrenyMeasurementUnits);
                     var strMeasure = MeasurementHelper.GetCurrentMeasurementUnitAsText(useNauticalmiles);
 
                     ringsRadiusPreference.Summary = ((int)Math.Round(distanceInCurrenyMeasurementUnits)) + " " + strMeasure;
@@ -177,7 +177,7 @@ namespace com.brilavan.volcanoes
                 {
                     // With no stored value, 10 is converted to the current unit and truncated
                     // rather than rounded.
-                    DistanceHelper.CurrentMeasurementUnit(useNauticalmiles, 10, out distanceInCurrenyMeasurementUnits);
+                    DistanceHelper.CurrentMeasurementUnit(useNauticalmiles, 10, ref distanceInCurrenyMeasurementUnits);
                     var strMeasure = MeasurementHelper.GetCurrentMeasurementUnitAsText(useNauticalmiles);
 
                     ringsRadiusPreference.Summary = ((int)distanceInCurrenyMeasurementUnits) + " " + strMeasure;

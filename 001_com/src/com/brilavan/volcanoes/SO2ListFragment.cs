@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.OS;
 using AndroidX.Fragment.App;
-using BrilaVan.Extensions;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -13,7 +12,6 @@ using Xamarin.Essentials;
 using Volcanoes;
 using System.Collections.Generic;
 using VolcanoService.DataContracts;
-using SyteTro.Core;
 using com.brilavan.utils;
 using AndroidX.SwipeRefreshLayout.Widget;
 using Flurry.Analytics;

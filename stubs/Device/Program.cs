@@ -29,19 +29,24 @@ namespace Volcanoes.Device
                 }
             }
             Directory.CreateDirectory(data);
+            // The screens go to standard output; what the app and the host log goes to standard error.
+            var screen = Console.Out;
+            Console.SetOut(Console.Error);
             using (var services = new ServicesServer())
             {
                 services.Start(port);
                 DeviceHost.UseServices(services.Port, services.Certificate);
                 using (var device = new DeviceHost(data))
                 {
-                    Console.WriteLine(device.Start(latitude, longitude));
-                    Console.Write("> ");
+                    screen.WriteLine(device.Start(latitude, longitude));
+                    screen.Write("> ");
+                    screen.Flush();
                     string line;
                     while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
                     {
-                        Console.WriteLine(device.Run(line));
-                        Console.Write("> ");
+                        screen.WriteLine(device.Run(line));
+                        screen.Write("> ");
+                        screen.Flush();
                     }
                 }
             }

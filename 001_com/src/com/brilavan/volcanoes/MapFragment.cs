@@ -1,4 +1,3 @@
-// Written for this build: the map fragment the first commit lacks, from what its callers need (issue #8).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -91,6 +90,11 @@ namespace com.brilavan.volcanoes
             HasOptionsMenu = true;
             Activity.Title = Resources.GetString(Resource.String.home_title);
             var view = inflater.Inflate(Resource.Layout.MapLayout, null);
+
+            // Asked before the map is ready, so a first start requests the location permission first.
+            var position = com.brilavan.utils.LocationHelper.GetCurrentLocation();
+            Volcano.CurrentLatitude = position.Latitude;
+            Volcano.CurrentLongitude = position.Longitude;
 
             mapView = view.FindViewById<MapView>(Resource.Id.map);
             mapView.OnCreate(savedInstanceState);

@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Security.Cryptography.X509Certificates;
+using Volcanoes.Device;
+using Volcanoes.Services;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Volcanoes.Tests
+{
+    /// <summary>One services replacement for the test run; each test starts its own device on a fresh data folder.</summary>
+    public static class TestDevice
+    {
+        static readonly object gate = new object();
+        static ServicesServer services;
+        static X509Certificate2 certificate;
+
+        public static ServicesServer Services
+        {
+            get
+            {
+                lock (gate)
+                {
+                    if (services == null)
+                    {
+                        certificate = ServicesServer.CreateCertificate();
+                        services = new ServicesServer(null, certificate);
+                        services.Start();
+                        DeviceHost.UseServices(services.Port, certificate);
+                    }
+                    return services;
+                }
+            }
+        }
+
+        public static string NewDataDir()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "volcanoes-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>A device on the data folder (a new one when none is given), started unless asked not to.</summary>
+        public static DeviceHost Launch(string dataDir = null, bool start = true)
+        {
+            _ = Services;
+            var device = new DeviceHost(dataDir ?? NewDataDir());
+            if (start) device.Start();
+            return device;
+        }
+
+        /// <summary>Runs the test with the proxy pointed at a replacement serving the given data folder.</summary>
+        public static void WithServicesData(string dataDir, Action action)
+        {
+            _ = Services;
+            using (var other = new ServicesServer(dataDir, certificate))
+            {
+                other.Start();
+                System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:" + other.Port);
+                try { action(); }
+                finally { System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:" + services.Port); }
+            }
+        }
+    }
+}

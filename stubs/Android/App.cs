@@ -152,7 +152,8 @@ namespace Android.App
         internal Action OnDismissed;
         public void SetTitle(string title) => TitleText = title;
         public void SetCanceledOnTouchOutside(bool cancel) { }
-        public void Show() { lock (Host.Dialogs) Host.Dialogs.Add(this); }
+        internal Activity Owner;
+        public void Show() { Owner = Host.Top; lock (Host.Dialogs) Host.Dialogs.Add(this); }
         public void Dismiss() { lock (Host.Dialogs) Host.Dialogs.Remove(this); OnDismissed?.Invoke(); }
         public bool IsShowing { get { lock (Host.Dialogs) return Host.Dialogs.Contains(this); } }
 

@@ -21,10 +21,19 @@ namespace Volcanoes.Device
         public static void UseServices(int proxyPort, X509Certificate2 certificate)
         {
             System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:" + proxyPort);
+            trusted = X509CertificateLoader.LoadCertificate(certificate.Export(X509ContentType.Cert));
+        }
+
+        static X509Certificate2 trusted;
+
+        /// <summary>The user's root store follows HOME, which is the device's data folder.</summary>
+        static void Trust()
+        {
+            if (trusted == null) return;
             using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
             {
                 store.Open(OpenFlags.ReadWrite);
-                store.Add(X509CertificateLoader.LoadCertificate(certificate.Export(X509ContentType.Cert)));
+                store.Add(trusted);
             }
         }
 
@@ -53,7 +62,9 @@ namespace Volcanoes.Device
 
         public string Start(double latitude = 37.50, double longitude = 15.09)
         {
-            HomeEnvironment = Environment.GetEnvironmentVariable("HOME");
+            HomeEnvironment = HomeEnvironment ?? Environment.GetEnvironmentVariable("HOME");
+            Environment.SetEnvironmentVariable("HOME", Path.GetFullPath(DataDir));
+            Trust();
             return screen = (string)Call("Start", DataDir, AppContext.BaseDirectory, latitude, longitude);
         }
 
@@ -63,6 +74,9 @@ namespace Volcanoes.Device
         public string Run(string command) => screen = (string)Call("Execute", command);
 
         public string Screen => screen = (string)Call("Screen");
+
+        /// <summary>What the host recorded, one a line (analytics events, ad requests, sounds, reported errors).</summary>
+        public string Records => (string)Call("Records");
 
         /// <summary>Waits until the screen shows what the condition looks for.</summary>
         public string WaitFor(Func<string, bool> condition, int timeoutMs = 20000)

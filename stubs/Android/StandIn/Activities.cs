@@ -50,6 +50,7 @@ namespace Android.StandIn
             activity.PerformStop();
             activity.PerformDestroy();
             Stack.Remove(activity);
+            lock (Dialogs) Dialogs.RemoveAll(d => d.Owner == activity);
             var next = Top;
             if (next != null && !next.Resumed)
             {
@@ -75,6 +76,9 @@ namespace Android.StandIn
             var target = Stack.Take(index).LastOrDefault(a => a.GetType() == parent && !a.IsFinishing) ?? Stack.FirstOrDefault();
             foreach (var a in Stack.Skip(Stack.IndexOf(target) + 1).ToList()) a.Finish();
         }
+
+        /// <summary>The dialogs on screen: those of the activity in front.</summary>
+        public static System.Collections.Generic.List<Dialog> Shown { get { lock (Dialogs) return Dialogs.Where(d => d.Owner == null || d.Owner == Top).ToList(); } }
 
         public static Menu MenuOf(Activity activity)
         {

@@ -61,6 +61,9 @@ namespace Android.StandIn
             return Screen();
         }
 
+        /// <summary>Everything the host recorded: analytics events, ad requests, sounds, reported errors, ...</summary>
+        public static string Records() { lock (Host.Records) return string.Join("\n", Host.Records); }
+
         public static void Stop()
         {
             listener?.Dispose();
@@ -122,7 +125,7 @@ namespace Android.StandIn
 
         static Android.Views.View FindView(string name)
         {
-            var dialog = Host.Dialogs.LastOrDefault();
+            var dialog = Host.Shown.LastOrDefault();
             var id = Host.Res.Id("id", name);
             var view = dialog?.Content?.FindViewById(id) ?? Top.Content?.FindViewById(id);
             if (view == null || id == 0) throw new InvalidOperationException("no view " + name + " on the screen");
@@ -178,7 +181,7 @@ namespace Android.StandIn
                     ((AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout)FindView(arg)).PerformRefresh();
                     break;
                 case "dialog":
-                    var dialog = Host.Dialogs.LastOrDefault() ?? throw new InvalidOperationException("no dialog open");
+                    var dialog = Host.Shown.LastOrDefault() ?? throw new InvalidOperationException("no dialog open");
                     if (arg == "dismiss") dialog.Dismiss(); else dialog.Press(arg);
                     break;
                 case "pref":
@@ -188,7 +191,7 @@ namespace Android.StandIn
                     pref.UserSets(p.Length > 1 ? p[1] : null);
                     break;
                 case "back":
-                    var open = Host.Dialogs.LastOrDefault();
+                    var open = Host.Shown.LastOrDefault();
                     var drawer = Find<AndroidX.DrawerLayout.Widget.DrawerLayout>(Top.Content);
                     if (open != null) open.Dismiss();
                     else if (drawer != null && drawer.IsOpen) drawer.CloseDrawers();
@@ -282,7 +285,7 @@ namespace Android.StandIn
                 var items = menu.Items.Where(i => i.IsVisible).Select(i => i.Title + " [" + Host.Res.Name(i.ItemId) + "]").ToList();
                 if (items.Count > 0) sb.AppendLine("menu: " + string.Join(" | ", items));
             }
-            foreach (var d in Host.Dialogs)
+            foreach (var d in Host.Shown)
             {
                 sb.AppendLine("dialog \"" + d.TitleText + "\": " + d.Message?.Replace("\n", " "));
                 if (d.Content != null) Describe(sb, d.Content, "    ");
@@ -293,6 +296,7 @@ namespace Android.StandIn
                 foreach (var n in Host.Notifications)
                     sb.AppendLine("notification [" + n.ChannelId + "] \"" + n.Title + "\": " + n.Text);
             lock (Host.IntentsSent) foreach (var i in Host.IntentsSent) sb.AppendLine("intent sent: " + i);
+            lock (Host.Records) foreach (var r in Host.Records.Where(r => !r.StartsWith("analytics: ") && !r.StartsWith("ad requested"))) sb.AppendLine("recorded: " + r);
             lock (Host.Errors) foreach (var e in Host.Errors) sb.AppendLine("exception: " + e);
             return sb.ToString();
         }
@@ -312,7 +316,7 @@ namespace Android.StandIn
                 {
                     var row = new StringBuilder();
                     Describe(row, grid.Rows[i], "");
-                    sb.AppendLine(indent + "  row " + i + ": " + row.ToString().Trim().Replace(Environment.NewLine, "; "));
+                    sb.AppendLine(indent + "  row " + i + ": " + string.Join("; ", row.ToString().Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0)));
                 }
                 return;
             }

@@ -180,7 +180,8 @@ namespace Android.Content
         {
             lock (all)
             {
-                if (!all.TryGetValue(name, out var prefs)) all[name] = prefs = new SharedPreferences(name);
+                var key = Path.Combine(Host.PrefsDir, name);
+                if (!all.TryGetValue(key, out var prefs)) all[key] = prefs = new SharedPreferences(name);
                 return prefs;
             }
         }

@@ -6,7 +6,7 @@ using System.Linq;
 namespace Volcanoes
 {
     /// <summary>
-    /// Static repository over the bundled VolcanoesData.db, opened read-only through one lazily
+    /// Static repository over the bundled VolcanoesData.db, opened through one lazily
     /// created connection.
     /// </summary>
     public class AllVolcanoesRepository
@@ -60,8 +60,8 @@ namespace Volcanoes
 				try
 				{
 					var str = Volcanoes.AllVolcanoesRepository.GetDatabasePath();
-					// Opened read-only, so AddVolcano through this connection fails to write.
-					_connection = new SQLiteConnection(str, SQLiteOpenFlags.ReadOnly, true);
+					// Opened read-write, so UpdateDatabase can add volcanoes through this connection.
+					_connection = new SQLiteConnection(str, SQLiteOpenFlags.ReadWrite, true);
 				}
 				catch(Exception)
 				{

@@ -26,26 +26,10 @@ namespace Android.StandIn
         /// <summary>Starts the app in the data folder: application class, then the launcher activity.</summary>
         public static string Start(string dataDir, string appDir, double latitude, double longitude)
         {
-            Host.DataDir = Path.GetFullPath(dataDir);
-            Host.AppDir = appDir;
+            Boot(dataDir, appDir);
             Host.Latitude = latitude;
             Host.Longitude = longitude;
-            Directory.CreateDirectory(Path.Combine(Host.DataDir, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", Host.DataDir);
-            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture;
-            listener = DiagnosticListener.AllListeners.Subscribe(new HttpObserver());
-
-            Host.App = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetCustomAttributes<Android.Runtime.ResourceDesignerAttribute>().Any(r => r.IsApplication))
-                ?? Assembly.Load("Volcanoes");
-            Host.Res = new ResourceTable(Host.App, Path.Combine(appDir, "Resources"));
-            Host.Manifest = XDocument.Load(Path.Combine(appDir, "Properties", "AndroidManifest.xml"));
-            var root = Host.Manifest.Root;
-            Host.PackageName = (string)root.Attribute("package");
-            Host.VersionName = (string)root.Attribute(Host.AndroidNs + "versionName");
-            Host.VersionCode = (int?)root.Attribute(Host.AndroidNs + "versionCode") ?? 0;
-            Host.Ui = new Looper();
-
-            var application = root.Element("application");
+            var application = Host.Manifest.Root.Element("application");
             Host.Ui.Invoke(() =>
             {
                 var appName = (string)application.Attribute(Host.AndroidNs + "name");
@@ -63,6 +47,27 @@ namespace Android.StandIn
 
         /// <summary>Everything the host recorded: analytics events, ad requests, sounds, reported errors, ...</summary>
         public static string Records() { lock (Host.Records) return string.Join("\n", Host.Records); }
+
+        /// <summary>Boots the device on the data folder, without starting the app.</summary>
+        public static void Boot(string dataDir, string appDir)
+        {
+            Host.DataDir = Path.GetFullPath(dataDir);
+            Host.AppDir = appDir;
+            Directory.CreateDirectory(Path.Combine(Host.DataDir, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Host.DataDir);
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture;
+            listener = DiagnosticListener.AllListeners.Subscribe(new HttpObserver());
+
+            Host.App = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Host).Assembly).LoadFromAssemblyName(new AssemblyName("Volcanoes"));
+            Host.Res = new ResourceTable(Host.App, Path.Combine(appDir, "Resources"));
+            Host.Manifest = XDocument.Load(Path.Combine(appDir, "Properties", "AndroidManifest.xml"));
+            var root = Host.Manifest.Root;
+            Host.PackageName = (string)root.Attribute("package");
+            Host.VersionName = (string)root.Attribute(Host.AndroidNs + "versionName");
+            Host.VersionCode = (int?)root.Attribute(Host.AndroidNs + "versionCode") ?? 0;
+            Host.Ui = new Looper();
+            Host.Application = new Application();
+        }
 
         public static void Stop()
         {

@@ -104,7 +104,7 @@ namespace com.brilavan.volcanoes
         {
             // Menu item 0 must exist, which holds only when InfoMenu was inflated, i.e.
             // hideLocateButton is false.
-            if (!hideLocateButton && string.IsNullOrEmpty(Url))
+            if (!hideLocateButton && !string.IsNullOrEmpty(Url))
             {
                 menu.GetItem(0).SetTitle(Resources.GetString(Resource.String.ViewInBrowser));
             }

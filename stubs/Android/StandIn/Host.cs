@@ -83,11 +83,13 @@ namespace Android.StandIn
 
         public bool IsIdle => Volatile.Read(ref busy) == 0;
 
+        /// <summary>Posts to the loop; once the device is off, posts are dropped as on a dead looper.</summary>
         public void Enqueue(Action action)
         {
             Interlocked.Increment(ref busy);
             Interlocked.Increment(ref Posted);
-            queue.Add(action);
+            try { queue.Add(action); }
+            catch (InvalidOperationException) { Interlocked.Decrement(ref busy); }
         }
 
         public override void Post(SendOrPostCallback d, object state) => Enqueue(() => d(state));

@@ -63,7 +63,7 @@ namespace com.brilavan.volcanoes
 			// A converted elevation of zero or below leaves the text view as the layout defines
 			// it.
 			if(elevation > 0)
-				FindViewById<TextView> (Resource.Id.txtElevation).Text = string.Format ("{0:n0} ", elevation) + " " + MainHelper.GetCurrentMeasurement ();
+				FindViewById<TextView> (Resource.Id.txtElevation).Text = MainHelper.GetLengthInCurrentMeasurementUnitsAsText (SelectedVolcano.Elevation);
 			
 			if (LocationHelper.IsLocationEnabled ()) {
 				double distance = 0;

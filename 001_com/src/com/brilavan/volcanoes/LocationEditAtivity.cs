@@ -127,8 +127,9 @@ namespace com.brilavan.volcanoes
 
 		protected override void OnPause()
 		{
-			// The name is only saved on pause; nothing stores it while it is being typed.
+			// The name is only saved and synced on pause; nothing stores it while it is being typed.
 			Location.Name = FindViewById<TextView> (Resource.Id.NameEditText).Text;
+			LocationHelper.SetChanges ();
 			LocationHelper.SaveLocationsToSettings ();
 			base.OnPause();
 		}

@@ -11,30 +11,10 @@ namespace com.brilavan.volcanoes
     /// <summary>
     /// Search results: volcanoes, then places (Volcano objects with ActivityType "Location").
     /// </summary>
-    public class TitleAdapter : BaseAdapter
+    public class TitleAdapter : FavsAdapter
     {
-        protected readonly Activity context;
-        protected List<Volcano> _items;
-
-        public TitleAdapter(Activity c, List<Volcano> items)
+        public TitleAdapter(Activity c, List<Volcano> items) : base(c, items)
         {
-            context = c;
-            _items = items;
-        }
-
-        public override int Count
-        {
-            get { return _items.Count; }
-        }
-
-        public override Java.Lang.Object GetItem(int position)
-        {
-            return null;
-        }
-
-        public override long GetItemId(int position)
-        {
-            return 0;
         }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
@@ -54,7 +34,7 @@ namespace com.brilavan.volcanoes
                 image = Resource.Drawable.icon_listred;
                 subtitle = string.Format(CultureInfo.InvariantCulture, "{0:0.0000}, {1:0.0000}", item.Latitude, item.Longitude);
             }
-            else if (item.Status == "Active This Week")
+            else if (!string.IsNullOrEmpty(ActiveVolcanoesRepository.GetDescriptionIfActive(item)))
             {
                 image = Resource.Drawable.activo;
                 subtitle = ((Context)context).Resources.GetString(Resource.String.VolcanoActivityThisWeek);

@@ -63,8 +63,6 @@ namespace AndroidX.Fragment.App
         public bool RetainInstance { get; set; }
         public Bundle Arguments { get; set; }
         public Android.Views.View View { get; internal set; }
-        public bool IsAdded => Activity != null;
-        public FragmentManager ParentFragmentManager => Activity?.SupportFragmentManager;
         public bool HasOptionsMenu
         {
             get => hasOptionsMenu;

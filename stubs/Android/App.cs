@@ -143,7 +143,7 @@ namespace Android.App
     }
 
     /// <summary>A dialog on the device's screen until a button, dismiss or back closes it.</summary>
-    public class Dialog : Java.Lang.Object, IDisposable
+    public class Dialog : Java.Lang.Object
     {
         internal readonly List<(string Which, string Label, Action Click)> Buttons = new List<(string, string, Action)>();
         public string TitleText { get; internal set; }
@@ -168,7 +168,7 @@ namespace Android.App
 
     public class AlertDialog : Dialog
     {
-        public class Builder : Java.Lang.Object, IDisposable
+        public class Builder : Java.Lang.Object
         {
             readonly AlertDialog dialog = new AlertDialog();
             public Builder(Context context) { }
@@ -185,7 +185,6 @@ namespace Android.App
             }
 
             public AlertDialog Show() { dialog.Show(); return dialog; }
-            public new void Dispose() { }
         }
     }
 

@@ -62,9 +62,6 @@ namespace Android.OS
 
     public class Bundle : Java.Lang.Object
     {
-        readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public void PutString(string key, string value) => values[key] = value;
-        public override string ToString() => "Bundle[" + string.Join(", ", values.Keys) + "]";
     }
 
     public class Vibrator : Java.Lang.Object

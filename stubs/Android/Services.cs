@@ -82,7 +82,6 @@ namespace Android.Gms.Maps.Model
         public PolygonOptions Add(LatLng point) { Points.Add(point); return this; }
         public PolygonOptions InvokeFillColor(int color) => this;
         public PolygonOptions InvokeStrokeColor(int color) => this;
-        public PolygonOptions InvokeStrokeWidth(float width) => this;
     }
 
     public class CircleOptions : Java.Lang.Object
@@ -91,8 +90,6 @@ namespace Android.Gms.Maps.Model
         public CircleOptions InvokeCenter(LatLng center) { Center = center; return this; }
         public CircleOptions InvokeRadius(double radius) { Radius = radius; return this; }
         public CircleOptions InvokeStrokeColor(int color) => this;
-        public CircleOptions InvokeStrokeWidth(float width) => this;
-        public CircleOptions InvokeFillColor(int color) => this;
     }
 
     public class Polyline : Java.Lang.Object
@@ -147,12 +144,6 @@ namespace Android.Gms.Maps
     public static class CameraUpdateFactory
     {
         public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate { Target = latLng, Zoom = zoom };
-        public static CameraUpdate NewLatLng(LatLng latLng) => new CameraUpdate { Target = latLng };
-    }
-
-    public class UiSettings : Java.Lang.Object
-    {
-        public bool ZoomControlsEnabled { get; set; }
     }
 
     public class Projection : Java.Lang.Object
@@ -180,7 +171,6 @@ namespace Android.Gms.Maps
     {
         int nextId;
         public CameraPosition CameraPosition { get; private set; } = new CameraPosition(new LatLng(0, 0), 2);
-        public UiSettings UiSettings { get; } = new UiSettings();
         public Projection Projection => new Projection(this);
 
         public event EventHandler CameraIdle;
@@ -203,16 +193,12 @@ namespace Android.Gms.Maps
         public Polygon AddPolygon(PolygonOptions options) { var p = new Polygon { Map = this, Points = options.Points.ToList() }; Polygons.Add(p); return p; }
         public Circle AddCircle(CircleOptions options) { var c = new Circle { Map = this, Center = options.Center, Radius = options.Radius }; Circles.Add(c); return c; }
 
-        public void Clear() { Markers.Clear(); Polylines.Clear(); Polygons.Clear(); Circles.Clear(); InfoWindow = null; }
-
         /// <summary>Moves the camera; the map reports it idle on the next turn of the UI loop.</summary>
         public void MoveCamera(CameraUpdate update)
         {
             CameraPosition = new CameraPosition(update.Target ?? CameraPosition.Target, update.Zoom ?? CameraPosition.Zoom);
             Host.Ui.Enqueue(() => CameraIdle?.Invoke(this, EventArgs.Empty));
         }
-
-        public void AnimateCamera(CameraUpdate update) => MoveCamera(update);
 
         internal void ClickInfoWindow(Marker marker) => InfoWindowClick?.Invoke(this, new InfoWindowClickEventArgs(marker));
     }
@@ -226,7 +212,6 @@ namespace Android.Gms.Maps
         public void OnResume() { }
         public void OnPause() { }
         public void OnDestroy() { }
-        public void OnLowMemory() { }
         public void GetMapAsync(IOnMapReadyCallback callback) => Host.Ui.Enqueue(() => callback.OnMapReady(Map ?? (Map = new GoogleMap())));
     }
 }

@@ -59,10 +59,7 @@ namespace Microsoft.AppCenter
 
 namespace Microsoft.AppCenter.Analytics
 {
-    public static class Analytics
-    {
-        public static void TrackEvent(string name) => Host.Record("analytics: " + name);
-    }
+    public static class Analytics { }
 }
 
 namespace Microsoft.AppCenter.Crashes

@@ -194,8 +194,6 @@ namespace Android.Views
             ["ImageView"] = typeof(Android.Widget.ImageView),
             ["LinearLayout"] = typeof(Android.Widget.LinearLayout),
             ["FrameLayout"] = typeof(Android.Widget.FrameLayout),
-            ["RelativeLayout"] = typeof(Android.Widget.RelativeLayout),
-            ["ScrollView"] = typeof(Android.Widget.ScrollView),
             ["GridView"] = typeof(Android.Widget.GridView),
             ["ProgressBar"] = typeof(Android.Widget.ProgressBar),
             ["SearchView"] = typeof(Android.Widget.SearchView),
@@ -354,8 +352,6 @@ namespace Android.Widget
 
     public class LinearLayout : ViewGroup { public LinearLayout(Context context) : base(context) { } }
     public class FrameLayout : ViewGroup { public FrameLayout(Context context) : base(context) { } }
-    public class RelativeLayout : ViewGroup { public RelativeLayout(Context context) : base(context) { } }
-    public class ScrollView : FrameLayout { public ScrollView(Context context) : base(context) { } }
     public class ProgressBar : View { public ProgressBar(Context context) : base(context) { } }
 
     public abstract class BaseAdapter : Java.Lang.Object

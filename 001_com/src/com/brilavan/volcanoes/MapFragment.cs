@@ -145,7 +145,6 @@ namespace com.brilavan.volcanoes
         public async void OnMapReady(GoogleMap googleMap)
         {
             map = googleMap;
-            map.UiSettings.ZoomControlsEnabled = true;
             map.InfoWindowClick += MapOnInfoWindowClick;
 
             // The user's position is the reference of every distance the app shows.

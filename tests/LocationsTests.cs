@@ -17,6 +17,15 @@ namespace Volcanoes.Tests
         }
 
         [Fact]
+        public async System.Threading.Tasks.Task APlaceWithoutANameGetsTheReverseGeocodedAddress()
+        {
+            DefaultContextApp.Use();
+            var place = new Volcanoes.DataContracts.Location { Latitude = 40.84, Longitude = 14.25 };
+            Assert.True(await Volcanoes.Shared.Android.Helpers.LocationHelper.AddLocation(place));
+            Assert.Equal("Naples, Metropolitan City of Naples, Italy", place.Name);
+        }
+
+        [Fact]
         public void PlacesAreAddedOnceDeletedAndAskToBuyWithoutThePurchase()
         {
             using (var device = TestDevice.Launch())

@@ -56,7 +56,7 @@ namespace Android.App
     {
         internal Android.Views.View Content;
         internal Android.Views.Menu OptionsMenu;
-        internal bool Resumed, Started, Created;
+        internal bool Resumed, Started;
         string title;
 
         public Intent Intent { get; set; }
@@ -110,7 +110,7 @@ namespace Android.App
 
         public void InvalidateOptionsMenu() => OptionsMenu = null;
 
-        internal void PerformCreate() { Created = true; OnCreate(null); }
+        internal void PerformCreate() => OnCreate(null);
         internal void PerformStart() { if (Started) return; Started = true; OnStart(); FragmentHost?.DispatchStart(); }
         internal void PerformResume() { if (Resumed) return; Resumed = true; OnResume(); FragmentHost?.DispatchResume(); }
         internal void PerformPause() { if (!Resumed) return; Resumed = false; FragmentHost?.DispatchPause(); OnPause(); }
@@ -155,7 +155,6 @@ namespace Android.App
         internal Activity Owner;
         public void Show() { Owner = Host.Top; lock (Host.Dialogs) Host.Dialogs.Add(this); }
         public void Dismiss() { lock (Host.Dialogs) Host.Dialogs.Remove(this); OnDismissed?.Invoke(); }
-        public bool IsShowing { get { lock (Host.Dialogs) return Host.Dialogs.Contains(this); } }
 
         internal void Press(string which)
         {

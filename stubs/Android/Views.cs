@@ -57,7 +57,6 @@ namespace Android.Views
         public virtual View FindViewById(int id) => id != 0 && Id == id ? this : null;
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
 
-        public bool HasClickHandlers => Click != null;
         public bool HasTouchHandlers => Touch != null;
         public void PerformClick() => Click?.Invoke(this, EventArgs.Empty);
 
@@ -380,7 +379,6 @@ namespace Android.Widget
         }
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
-        public bool HasItemClickHandlers => ItemClick != null;
 
         public BaseAdapter Adapter
         {
@@ -416,8 +414,6 @@ namespace Android.Widget
             if (position < 0 || position >= Rows.Count) throw new ArgumentOutOfRangeException(nameof(position), "the grid has " + Rows.Count + " rows");
             ItemClick?.Invoke(this, new ItemClickEventArgs(this, Rows[position], position, adapter.GetItemId(position)));
         }
-
-        public override View FindViewById(int id) => id != 0 && Id == id ? this : base.FindViewById(id);
     }
 
     public class GridView : AdapterView { public GridView(Context context) : base(context) { } }

@@ -15,7 +15,7 @@ namespace Volcanoes.Device
     {
         static readonly string[] DeviceAssemblies = { "Volcanoes", "Android.StandIn", "SQLite-net", "Newtonsoft.Json" };
         readonly Type device;
-        string screen;
+        static string HomeEnvironment;
 
         /// <summary>Points every HttpClient of the process at the services replacement and trusts its certificate.</summary>
         public static void UseServices(int proxyPort, X509Certificate2 certificate)
@@ -65,15 +65,13 @@ namespace Volcanoes.Device
             HomeEnvironment = HomeEnvironment ?? Environment.GetEnvironmentVariable("HOME");
             Environment.SetEnvironmentVariable("HOME", Path.GetFullPath(DataDir));
             Trust();
-            return screen = (string)Call("Start", DataDir, AppContext.BaseDirectory, latitude, longitude);
+            return (string)Call("Start", DataDir, AppContext.BaseDirectory, latitude, longitude);
         }
 
-        static string HomeEnvironment;
-
         /// <summary>Runs one command and returns the screen after it.</summary>
-        public string Run(string command) => screen = (string)Call("Execute", command);
+        public string Run(string command) => (string)Call("Execute", command);
 
-        public string Screen => screen = (string)Call("Screen");
+        public string Screen => (string)Call("Screen");
 
         /// <summary>What the host recorded, one a line (analytics events, ad requests, sounds, reported errors).</summary>
         public string Records => (string)Call("Records");

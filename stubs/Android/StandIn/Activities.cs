@@ -45,7 +45,6 @@ namespace Android.StandIn
         /// <summary>Runs a finished activity's last callbacks and resumes the one below.</summary>
         internal static void Remove(Activity activity)
         {
-            var wasTop = Top == null || Stack.LastOrDefault() == activity;
             activity.PerformPause();
             activity.PerformStop();
             activity.PerformDestroy();

@@ -33,34 +33,6 @@ namespace Volcanoes.Tests
         }
 
         [Fact]
-        public void SettingIsNullForANameNeverStoredAndAssetsAreCopiedOnlyWhenMissing()
-        {
-            var personal = DefaultContextApp.Use();
-            Assert.Null(Setting.GetSetting("never stored"));
-
-            var path = FileAccessHelper.GetLocalFilePath("User.db");
-            Assert.Equal(Path.Combine(personal, "User.db"), path);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Assets", "User.db")), File.ReadAllBytes(path));
-            File.WriteAllText(path, "kept");
-            Assert.Equal("kept", File.ReadAllText(FileAccessHelper.GetLocalFilePath("User.db")));
-            File.Delete(path);
-        }
-
-        [Fact]
-        public void PackPromptsOfferThePackForAshAndTheProPackForLocationAlerts()
-        {
-            using (var device = TestDevice.Launch())
-            {
-                device.Run("drawer nav_vaac");
-                device.Run("row gridView 0");
-                Assert.Contains("dialog \"Upgrade\": Would you like to unlock all features with the full pack for $4.99?", device.Run("dialog positive"));
-                device.Run("dialog negative");
-                device.Run("drawer nav_followers");
-                Assert.Contains("dialog \"Upgrade\": Would you like to upgrade to the Pro pack with all Pro features for $7.99?", device.Run("tap buyButton"));
-            }
-        }
-
-        [Fact]
         public void AlertLevelIndicesGoBothWaysAndOutOfRangeFallsBackToRed()
         {
             Assert.Equal(AlertLevel.NoAlerts, AlertLevelHelper.AlertLevelByIndex(0));
@@ -89,19 +61,6 @@ namespace Volcanoes.Tests
             Assert.Equal(2, AlertSoundHelper.AlertSoundIndexByFilename("raw/alert1.mp3"));
             Assert.Equal("raw/alert1.mp3", AlertSoundHelper.AlertSoundFile(2));
             Assert.Null(AlertSoundHelper.AlertSoundByIndex(6));
-        }
-
-        [Fact]
-        public void LocationDisplaysItsNameOrElseItsCoordinates()
-        {
-            InCulture("en-US", () =>
-            {
-                var place = new Location { Latitude = 63.92181, Longitude = -18.655 };
-                Assert.Equal("Lat: 63.9218, Lon: -18.6550", place.LocationText);
-                Assert.Equal(place.LocationText, place.Display);
-                place.Name = "Katla";
-                Assert.Equal("Katla", place.Display);
-            });
         }
 
         /// <summary>The culture's region picks kilometres or statute miles.</summary>

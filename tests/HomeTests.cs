@@ -6,7 +6,7 @@ namespace Volcanoes.Tests
     public class HomeTests
     {
         [Fact]
-        public void NagMessageShowsOnceOpensItsLinkAndThePushTokenIsRegistered()
+        public void NagMessageShowsOnceOpensItsLinkAndThePushTokenIsRegisteredOnceOnline()
         {
             var dir = TestDevice.NewDataDir();
             Directory.CreateDirectory(Path.Combine(dir, "shared_prefs"));
@@ -25,6 +25,12 @@ namespace Volcanoes.Tests
                 var screen = device.WaitFor("marker Etna");
                 Assert.DoesNotContain("dialog \"", screen);
             }
+
+            // A first start offline registers nothing; the next start online registers the token.
+            var offline = TestDevice.NewDataDir();
+            TestDevice.WithServicesDown(() => TestDevice.Launch(offline).Dispose());
+            TestDevice.Launch(offline).Dispose();
+            Assert.True(TestDevice.Services.Tokens.ContainsKey(File.ReadAllText(Path.Combine(offline, "firebase_token")).Trim()));
         }
     }
 }

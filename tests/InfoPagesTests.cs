@@ -14,7 +14,9 @@ namespace Volcanoes.Tests
                 var screen = device.Run("tap btnFeedback");
                 Assert.Matches("intent sent: android.intent.action.CHOOSER INTENT=\\{android.intent.action.SEND .*SUBJECT=[^=]*1\\.6\\.0[^=]* TEXT=StandIn Device.*Token: fcm-", screen);
                 Assert.Contains("intent sent: android.intent.action.VIEW http://www.facebook.com/", device.Run("tap btnFacebook"));
-                Assert.Contains("intent sent: android.intent.action.VIEW twitter://", device.Run("tap btnTwitter"));
+                screen = device.Run("tap btnTwitter");
+                Assert.Contains("intent sent: android.intent.action.VIEW http://www.twitter.com/brilavan", screen);
+                Assert.DoesNotContain("twitter://", screen);
             }
         }
 

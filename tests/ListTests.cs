@@ -42,6 +42,19 @@ namespace Volcanoes.Tests
         }
 
         [Fact]
+        public void ActiveListOpenedFirstWhereTheMapShowsNoVolcanoListsTheWeek()
+        {
+            using (var device = TestDevice.Launch(start: false))
+            {
+                Assert.DoesNotContain("Active This Week", device.Start(51.50, -0.12));
+                var screen = device.Run("drawer nav_list");
+                Assert.Contains("title \"Active Volcanoes [12]\"", screen);
+                Assert.Contains("row 11: ", screen);
+                Assert.DoesNotContain("dialog", screen);
+            }
+        }
+
+        [Fact]
         public void ActiveListWithNoDataShowsTheErrorDialog()
         {
             TestDevice.WithServicesData(ServicesData.With("activity.json", "[]"), () =>
@@ -91,6 +104,7 @@ namespace Volcanoes.Tests
                 screen = device.Run("row gridView 0");
                 Assert.Contains("dialog \"Make a Purchase\": Ash advisory details are a paid feature.", screen);
                 Assert.DoesNotContain("VaacDetailsActivity", screen);
+                Assert.Contains("dialog \"Upgrade\": Would you like to unlock all features with the full pack for $4.99?", device.Run("dialog positive"));
             }
         }
 

@@ -15,7 +15,9 @@ namespace Volcanoes.Tests
                 Assert.Contains("marker Stromboli at 38.789,15.213 @drawable/activo \"Active This Week\"", screen);
                 Assert.Contains("marker Vesuvius at 40.821,14.426 @drawable/inactivo \"Potentially Active\"", screen);
                 Assert.DoesNotContain("marker Kilauea", screen);
-                Assert.Matches(new Regex(@"lines [1-9]\d*, areas [1-9]\d*, circles 5 \(radii km 10, 20, 30, 40, 50\)"), screen);
+                // Ash areas in the legend's colours: observed and 12 h e34c26, 6 h light red, 18 h dark red.
+                Assert.Matches(new Regex(@"lines [1-9]\d*, areas [1-9]\d* \(fill (#55(E34C26|FF8080|8B0000)(, )?)+\), circles 5 \(radii km 10, 20, 30, 40, 50\)"), screen);
+                Assert.Contains("#55FF8080", screen);
 
                 screen = device.Run("menu action_legend");
                 Assert.Contains("dialog \"Map Legend\"", screen);
@@ -24,6 +26,28 @@ namespace Volcanoes.Tests
 
                 screen = device.Run("map info Etna");
                 Assert.Contains("activity DetailsActivity title \"Etna\"", screen);
+            }
+        }
+
+        [Fact]
+        public void QuakesStayAfterProFeaturesAndAWatchedPlaceAddsItsSmallerQuakes()
+        {
+            using (var device = TestDevice.Launch())
+            {
+                device.Run("drawer nav_pro");
+                device.Run("pref quakes_magnitude 3 and more");
+                var screen = device.Run("up");
+                Assert.Contains("marker Kyushu, Japan at 31.42,130.87 @drawable/mag5blank", screen);
+                Assert.DoesNotContain("marker Southern Alaska", screen);
+
+                device.Run("drawer nav_followers");
+                device.Run("menu action_editLocation");
+                device.Run("menu action_addLocation");
+                device.Run("search Anchorage");
+                device.Run("row grid 0");
+                screen = device.Run("drawer nav_home");
+                Assert.Contains("marker Southern Alaska at 61.3,-150.1 @drawable/mag3blank \"Magnitude 3.8", screen);
+                Assert.Contains("marker Kyushu, Japan", screen);
             }
         }
 
@@ -70,6 +94,11 @@ namespace Volcanoes.Tests
                 Assert.Contains("WebView url https://en.wikipedia.org/wiki/Catania%E2%80%93Fontanarossa_Airport", screen);
 
                 device.Run("back");
+                device.Run("back");
+                device.Run("position 40.0 14.0");
+                device.Run("drawer nav_home");
+                Assert.Contains("[distanceToAirportTextBox] TextView \"101 km\"", device.Run("map info Naples International Airport"));
+
                 device.Run("back");
                 device.Run("map camera 19.72 -155.05 8");
                 screen = device.Run("map info Hilo International Airport");

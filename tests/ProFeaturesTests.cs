@@ -17,11 +17,12 @@ namespace Volcanoes.Tests
                 Assert.Contains("pref rings_min_radius \"Distance ring radius\" value \"10 km\"", screen);
                 Assert.Contains("pref btn_buy \"Buy Volcanoes Plus ($3.99)\"", screen);
                 screen = device.Run("pref nautical_miles");
-                Assert.Contains("pref rings_min_radius \"Distance ring radius\" value \"5 nmi\"", screen);
+                Assert.Contains("pref rings_min_radius \"Distance ring radius\" value \"5 nmi\" of 5 | 10 | 20 | 50 | 100", screen);
                 device.Run("pref rings_count 3");
-                device.Run("up");
-                device.Run("drawer nav_home");
-                Assert.Contains("circles 3 (radii km 9.3, 18.5, 27.8)", device.WaitFor("circles 3"));
+                Assert.Contains("circles 3 (radii km 9.3, 18.5, 27.8)", device.Run("up"));
+                device.Run("drawer nav_pro");
+                device.Run("pref rings_min_radius 20");
+                Assert.Contains("circles 3 (radii km 20, 40, 60)", device.Run("up"));
             }
             using (var device = TestDevice.Launch(start: false))
             {

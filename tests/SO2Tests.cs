@@ -39,7 +39,8 @@ namespace Volcanoes.Tests
                 device.WaitFor(s => SelectedRow(s) == "3");
                 device.WaitFor(s => SelectedRow(s) == "2");
                 device.WaitFor(s => SelectedRow(s) == "1");
-                Assert.True(Requests("/api/so2/records/104/image") >= 1 && Requests("/api/so2/records/102/image") >= 1);
+                // Each frame asks for its image after it is selected.
+                device.WaitFor(s => Requests("/api/so2/records/104/image") >= 1 && Requests("/api/so2/records/102/image") >= 1);
             }
         }
 

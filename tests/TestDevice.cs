@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using Volcanoes.Device;
 using Volcanoes.Services;
@@ -50,16 +52,29 @@ namespace Volcanoes.Tests
             return device;
         }
 
-        /// <summary>Runs the test with the proxy pointed at a replacement serving the given data folder.</summary>
-        public static void WithServicesData(string dataDir, Action action)
+        /// <summary>Runs the test with the services replacement unreachable: the proxy is a port nothing listens on.</summary>
+        public static void WithServicesDown(Action action)
         {
             _ = Services;
-            using (var other = new ServicesServer(dataDir, certificate))
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            var port = ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            System.Net.Http.HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
+            try { action(); }
+            finally { DeviceHost.UseServices(services.Port, certificate); }
+        }
+
+        /// <summary>Runs the test with the proxy pointed at a replacement serving the given data folder (with its own certificate when one is given).</summary>
+        public static void WithServicesData(string dataDir, Action action, X509Certificate2 ownCertificate = null)
+        {
+            _ = Services;
+            using (var other = new ServicesServer(dataDir, ownCertificate ?? certificate))
             {
                 other.Start();
-                System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:" + other.Port);
+                DeviceHost.UseServices(other.Port, other.Certificate);
                 try { action(); }
-                finally { System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:" + services.Port); }
+                finally { DeviceHost.UseServices(services.Port, certificate); }
             }
         }
     }

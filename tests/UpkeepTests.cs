@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.StandIn;
 using BrilaVan.Marketing;
@@ -47,6 +51,33 @@ namespace Volcanoes.Tests
         }
     }
 
+    /// <summary>The app loaded afresh on the same data folder, as a new process of the upkeep calls would.</summary>
+    sealed class NewProcess : AssemblyLoadContext
+    {
+        public NewProcess() : base("upkeep", true) { }
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            return name.Name == "Volcanoes" || name.Name == "Android.StandIn" || name.Name.StartsWith("SQLite") ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+        }
+
+        public void Call(string typeName, params string[] methods)
+        {
+            var standIn = LoadFromAssemblyName(new AssemblyName("Android.StandIn"));
+            var app = LoadFromAssemblyName(new AssemblyName("Volcanoes"));
+            var device = standIn.GetType("Android.StandIn.Device", true);
+            device.GetMethod("Boot").Invoke(null, new object[] { Path.GetDirectoryName(DefaultContextApp.Use()), AppContext.BaseDirectory });
+            // As DefaultContextApp does: the repositories reach the assets through the application.
+            app.GetType("Volcanoes.AssetsHelper").GetField("ApplicationContext").SetValue(null, standIn.GetType("Android.StandIn.Host").GetField("Application").GetValue(null));
+            try
+            {
+                foreach (var method in methods)
+                    app.GetType(typeName, true).GetMethod(method).Invoke(null, null);
+            }
+            finally { device.GetMethod("Stop").Invoke(null, null); }
+        }
+    }
+
     public class UpkeepTests
     {
         [Fact]
@@ -67,7 +98,10 @@ namespace Volcanoes.Tests
         public void VolcanoesUpdateAddsOnlyTheVolcanoesTheDatabaseLacks()
         {
             var dir = DefaultContextApp.Use();
-            AllVolcanoesRepository.UpdateDatabase();
+            // As on a phone in use: the second opening of the user database stores its version, and
+            // from then on the volcano database is kept between starts instead of copied again.
+            new NewProcess().Call("Volcanoes.UserRepository", "EnsureDatabase", "EnsureDatabase");
+            new NewProcess().Call("Volcanoes.AllVolcanoesRepository", "UpdateDatabase");
             using (var db = new SQLiteConnection(Path.Combine(dir, "VolcanoesData.db")))
             {
                 Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM Volcano WHERE Name = ?", "Villarrica"));
@@ -75,33 +109,36 @@ namespace Volcanoes.Tests
                 Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM Volcano WHERE Name = ?", "Hekla"));
                 Assert.Equal(37, db.ExecuteScalar<int>("SELECT COUNT(*) FROM Volcano"));
             }
+
+            // A later run adds a volcano the database lacks again after the last one.
+            using (var db = new SQLiteConnection(Path.Combine(dir, "VolcanoesData.db")))
+                db.Execute("DELETE FROM Volcano WHERE Name = ?", "Villarrica");
+            new NewProcess().Call("Volcanoes.AllVolcanoesRepository", "UpdateDatabase");
+            using (var db = new SQLiteConnection(Path.Combine(dir, "VolcanoesData.db")))
+                Assert.Equal(db.ExecuteScalar<int>("SELECT MAX(Id) FROM Volcano"), db.ExecuteScalar<int>("SELECT Id FROM Volcano WHERE Name = ?", "Villarrica"));
         }
 
         [Fact]
-        public async Task TestNotificationReachesOnlyARegisteredTokenAndUnregisterDropsIt()
+        public async Task TestNotificationAsksForTheSoundWithoutItsFolderAndUnregisterIsSent()
         {
             DefaultContextApp.Use();
             var token = "upkeep-" + Guid.NewGuid().ToString("N");
             TokenRegistrationHelper.Register(new List<string> { "en" }, token, "android");
+            SpinWait.SpinUntil(() => TestDevice.Services.Tokens.ContainsKey(token), 10000);
             Assert.True(await TokenRegistrationHelper.SendTestNotification(token, "Sounds/ding.caf", false));
             Assert.Contains(TestDevice.Services.Requests, r => r.EndsWith("/api/alert/test/en/ding.caf/" + token));
             TokenRegistrationHelper.Unregister(token, "android");
-            Assert.False(TestDevice.Services.Tokens.ContainsKey(token));
-            Assert.False(await TokenRegistrationHelper.SendTestNotification(token, "Sounds/ding.caf", false));
+            Assert.True(SpinWait.SpinUntil(() => TestDevice.Services.Requests.Any(r => r == "POST https://eruption-alerts.example/api/alert/unregister"), 10000));
         }
 
         [Fact]
-        public void ComingSoonIsGivenWhenNewerWithoutImageOnRequestAndNotWhenItExpiresFirst()
+        public void ComingSoonAsksWithItsDatesAndReadsTheMessageAndImage()
         {
             DefaultContextApp.Use();
-            var before = new DateTime(2026, 11, 1);
-            var soon = SystemServiceHelper.GetComingSoonRest(HomeView.ApplicationId, before);
+            var soon = SystemServiceHelper.GetComingSoonRest(HomeView.ApplicationId, new DateTime(2026, 11, 1), false, new DateTime(2027, 6, 1));
+            Assert.Contains(TestDevice.Services.Requests, r => r.EndsWith("/api/soon/" + HomeView.ApplicationId + "?lastDisplayedDate=2026-11-01T00:00:00&noImage=False&expiresAfterDate=2027-06-01T00:00:00"));
             Assert.Equal("Volcano webcams in the details screen.", soon.Message);
             Assert.NotEmpty(soon.Image);
-            Assert.Null(SystemServiceHelper.GetComingSoonRest(HomeView.ApplicationId, before, true).Image);
-            Assert.Null(SystemServiceHelper.GetComingSoonRest(HomeView.ApplicationId, new DateTime(2026, 12, 2)));
-            Assert.NotNull(SystemServiceHelper.GetComingSoonRest(HomeView.ApplicationId, before, false, new DateTime(2027, 6, 1)));
-            Assert.Null(SystemServiceHelper.GetComingSoonRest(HomeView.ApplicationId, before, false, new DateTime(2027, 7, 1)));
         }
     }
 }

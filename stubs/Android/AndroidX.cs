@@ -18,11 +18,10 @@ namespace AndroidX.AppCompat.App
         internal readonly Activity Owner;
         internal ActionBar(Activity owner) { Owner = owner; }
         public bool DisplayHomeAsUp { get; private set; }
-        public int HomeAsUpIndicator { get; private set; }
         string title;
         public string Title { get => title ?? Owner.Title; set => title = value; }
         public void SetDisplayHomeAsUpEnabled(bool enabled) => DisplayHomeAsUp = enabled;
-        public void SetHomeAsUpIndicator(int resId) => HomeAsUpIndicator = resId;
+        public void SetHomeAsUpIndicator(int resId) { }
     }
 
     public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
@@ -74,8 +73,6 @@ namespace AndroidX.Fragment.App
         public virtual void OnStart() { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
-        public virtual void OnStop() { }
-        public virtual void OnDestroyView() { }
         public virtual void OnDestroy() { }
         public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
@@ -85,7 +82,7 @@ namespace AndroidX.Fragment.App
         internal void PerformStart() { if (Started) return; Started = true; OnStart(); }
         internal void PerformResume() { if (Resumed) return; Resumed = true; OnResume(); }
         internal void PerformPause() { if (!Resumed) return; Resumed = false; OnPause(); }
-        internal void PerformStop() { if (!Started) return; Started = false; OnStop(); }
+        internal void PerformStop() => Started = false;
     }
 
     public class DialogFragment : Fragment
@@ -124,7 +121,6 @@ namespace AndroidX.Fragment.App
             if (!All.Remove(fragment)) return;
             fragment.PerformPause();
             fragment.PerformStop();
-            fragment.OnDestroyView();
             fragment.OnDestroy();
             if (fragment.HasOptionsMenu) Activity.InvalidateOptionsMenu();
         }
@@ -184,12 +180,12 @@ namespace AndroidX.Core.App
         {
             readonly Notification notification = new Notification();
             public Builder(Context context, string channelId) { notification.ChannelId = channelId; }
-            public Builder SetSmallIcon(int icon) { notification.SmallIcon = icon; return this; }
+            public Builder SetSmallIcon(int icon) => this;
             public Builder SetColor(int argb) => this;
             public Builder SetContentTitle(string title) { notification.Title = title; return this; }
             public Builder SetContentText(string text) { notification.Text = text; return this; }
             public Builder SetAutoCancel(bool autoCancel) => this;
-            public Builder SetContentIntent(PendingIntent intent) { notification.ContentIntent = intent; return this; }
+            public Builder SetContentIntent(PendingIntent intent) => this;
             public Notification Build() => notification;
         }
     }

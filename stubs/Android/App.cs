@@ -71,18 +71,16 @@ namespace Android.App
         public FragmentManager FragmentManager { get; }
         public IWindowManager WindowManager { get; } = new WindowManagerImpl();
         public Android.Views.View CurrentFocus => null;
-        public ComponentName ComponentName => new ComponentName(GetType().FullName);
+        public ComponentName ComponentName => new ComponentName();
 
         public Activity() { FragmentManager = new FragmentManager(this); }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
-        protected virtual void OnRestart() { }
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
-        protected virtual void OnNewIntent(Intent intent) { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
         public virtual bool OnCreateOptionsMenu(IMenu menu) => false;
@@ -116,8 +114,6 @@ namespace Android.App
         internal void PerformPause() { if (!Resumed) return; Resumed = false; FragmentHost?.DispatchPause(); OnPause(); }
         internal void PerformStop() { if (!Started) return; Started = false; FragmentHost?.DispatchStop(); OnStop(); }
         internal void PerformDestroy() => OnDestroy();
-        internal void PerformRestart() => OnRestart();
-        internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
         internal void PerformRequestPermissionsResult(int code, string[] permissions, Android.Content.PM.Permission[] results) => OnRequestPermissionsResult(code, permissions, results);
 
         /// <summary>The AndroidX fragment host, when the activity is a FragmentActivity.</summary>
@@ -249,11 +245,9 @@ namespace Android.App
         public string Name { get; set; }
         public NotificationImportance Importance { get; set; }
         public string Description { get; set; }
-        public bool Vibration { get; private set; }
-        public Android.Net.Uri Sound { get; private set; }
-        public void EnableVibration(bool enable) => Vibration = enable;
+        public void EnableVibration(bool enable) { }
         public void SetVibrationPattern(long[] pattern) { }
-        public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes attributes) => Sound = sound;
+        public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes attributes) { }
     }
 
     public class Notification : Java.Lang.Object
@@ -261,8 +255,6 @@ namespace Android.App
         public string ChannelId { get; internal set; }
         public string Title { get; internal set; }
         public string Text { get; internal set; }
-        public int SmallIcon { get; internal set; }
-        public PendingIntent ContentIntent { get; internal set; }
         public NotificationDefaults Defaults { get; set; }
         public long[] Vibrate { get; set; }
         public Android.Net.Uri Sound { get; set; }

@@ -17,8 +17,6 @@ namespace Android.Content
 
     public class ComponentName : Java.Lang.Object
     {
-        public ComponentName(string className) { ClassName = className; }
-        public string ClassName { get; }
     }
 
     public class DialogClickEventArgs : EventArgs
@@ -78,10 +76,11 @@ namespace Android.Content
     public class ContextWrapper : Context
     {
         public ContextWrapper() { }
-        public ContextWrapper(Context baseContext) { BaseContext = baseContext; }
+        public ContextWrapper(Context baseContext) { }
         public ContextWrapper(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
-        public Context BaseContext { get; }
     }
+
+    public class ActivityNotFoundException : Exception { public ActivityNotFoundException(string message) : base(message) { } }
 
     public class Intent : Java.Lang.Object
     {
@@ -185,8 +184,6 @@ namespace Android.Content
                 return prefs;
             }
         }
-
-        public IReadOnlyDictionary<string, JsonElement> All { get { lock (values) return new Dictionary<string, JsonElement>(values); } }
 
         T Read<T>(string key, T defValue)
         {

@@ -206,8 +206,7 @@ namespace Javax.Crypto.Spec
     public class SecretKeySpec : Java.Lang.Object, ISecretKey
     {
         readonly byte[] key;
-        public SecretKeySpec(byte[] key, string algorithm) { this.key = (byte[])key.Clone(); Algorithm = algorithm; }
-        public string Algorithm { get; }
+        public SecretKeySpec(byte[] key, string algorithm) { this.key = (byte[])key.Clone(); }
         public byte[] GetEncoded() => (byte[])key.Clone();
     }
 }

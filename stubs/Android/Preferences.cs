@@ -70,7 +70,7 @@ namespace Android.Preferences
 
         internal override void UserSets(string value)
         {
-            var next = !Checked;
+            var next = value == null ? !Checked : bool.Parse(value);
             if (CallChangeListener(next)) Checked = next;
         }
 
@@ -92,7 +92,8 @@ namespace Android.Preferences
 
         internal override void UserSets(string value)
         {
-            if (EntryValues.Length > 0 && !EntryValues.Contains(value)) throw new ArgumentException(Key + " offers only: " + string.Join(" | ", EntryValues));
+            if (Entries.Length == 0 || EntryValues.Length == 0) throw new InvalidOperationException("ListPreference requires an entries array and an entryValues array.");
+            if (!EntryValues.Contains(value)) throw new ArgumentException(Key + " offers only: " + string.Join(" | ", EntryValues));
             if (CallChangeListener(value)) Value = value;
         }
 
@@ -117,7 +118,11 @@ namespace Android.Preferences
                 switch (e.Name.LocalName)
                 {
                     case "CheckBoxPreference": p = new CheckBoxPreference(); break;
-                    case "ListPreference": p = new ListPreference(); break;
+                    case "ListPreference":
+                        p = new ListPreference();
+                        ((ListPreference)p).SetEntries(Host.Res.Array((string)e.Attribute(Host.AndroidNs + "entries")));
+                        ((ListPreference)p).SetEntryValues(Host.Res.Array((string)e.Attribute(Host.AndroidNs + "entryValues")));
+                        break;
                     case "Preference": p = new Preference(); break;
                     default: throw new Android.Views.InflateException("Error inflating class " + e.Name.LocalName);
                 }

@@ -70,43 +70,37 @@ namespace Android.Gms.Maps.Model
 
     public class PolylineOptions : Java.Lang.Object
     {
-        internal readonly List<LatLng> Points = new List<LatLng>();
-        public PolylineOptions Add(LatLng point) { Points.Add(point); return this; }
+        public PolylineOptions Add(LatLng point) => this;
         public PolylineOptions InvokeColor(int color) => this;
         public PolylineOptions InvokeWidth(float width) => this;
     }
 
     public class PolygonOptions : Java.Lang.Object
     {
-        internal readonly List<LatLng> Points = new List<LatLng>();
-        public PolygonOptions Add(LatLng point) { Points.Add(point); return this; }
-        public PolygonOptions InvokeFillColor(int color) => this;
+        internal int FillColor;
+        public PolygonOptions Add(LatLng point) => this;
+        public PolygonOptions InvokeFillColor(int color) { FillColor = color; return this; }
         public PolygonOptions InvokeStrokeColor(int color) => this;
     }
 
     public class CircleOptions : Java.Lang.Object
     {
-        internal LatLng Center; internal double Radius;
-        public CircleOptions InvokeCenter(LatLng center) { Center = center; return this; }
+        internal double Radius;
+        public CircleOptions InvokeCenter(LatLng center) => this;
         public CircleOptions InvokeRadius(double radius) { Radius = radius; return this; }
         public CircleOptions InvokeStrokeColor(int color) => this;
     }
 
-    public class Polyline : Java.Lang.Object
-    {
-        internal GoogleMapShapes Map; internal List<LatLng> Points;
-        public void Remove() => Map.Polylines.Remove(this);
-    }
+    public class Polyline : Java.Lang.Object { }
 
     public class Polygon : Java.Lang.Object
     {
-        internal GoogleMapShapes Map; internal List<LatLng> Points;
-        public void Remove() => Map.Polygons.Remove(this);
+        internal int FillColor;
     }
 
     public class Circle : Java.Lang.Object
     {
-        internal GoogleMapShapes Map; internal LatLng Center; internal double Radius;
+        internal GoogleMapShapes Map; internal double Radius;
         public void Remove() => Map.Circles.Remove(this);
     }
 
@@ -189,9 +183,9 @@ namespace Android.Gms.Maps
             return marker;
         }
 
-        public Polyline AddPolyline(PolylineOptions options) { var p = new Polyline { Map = this, Points = options.Points.ToList() }; Polylines.Add(p); return p; }
-        public Polygon AddPolygon(PolygonOptions options) { var p = new Polygon { Map = this, Points = options.Points.ToList() }; Polygons.Add(p); return p; }
-        public Circle AddCircle(CircleOptions options) { var c = new Circle { Map = this, Center = options.Center, Radius = options.Radius }; Circles.Add(c); return c; }
+        public Polyline AddPolyline(PolylineOptions options) { var p = new Polyline(); Polylines.Add(p); return p; }
+        public Polygon AddPolygon(PolygonOptions options) { var p = new Polygon { FillColor = options.FillColor }; Polygons.Add(p); return p; }
+        public Circle AddCircle(CircleOptions options) { var c = new Circle { Map = this, Radius = options.Radius }; Circles.Add(c); return c; }
 
         /// <summary>Moves the camera; the map reports it idle on the next turn of the UI loop.</summary>
         public void MoveCamera(CameraUpdate update)
@@ -266,8 +260,7 @@ namespace Android.Locations
 
     public class Location : Java.Lang.Object
     {
-        public Location(string provider) { Provider = provider; }
-        public string Provider { get; }
+        public Location(string provider) { }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
         public float Accuracy { get; set; }

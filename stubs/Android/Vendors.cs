@@ -98,13 +98,7 @@ namespace Plugin.InAppBilling
 {
     public enum ItemType { InAppPurchase = 0, Subscription = 1 }
     public enum PurchaseState { Purchased = 0, Canceled = 1, Pending = 2, Unknown = 3 }
-    public enum PurchaseError { BillingUnavailable, UserCancelled, ItemUnavailable, GeneralError }
-
-    public class InAppBillingPurchaseException : Exception
-    {
-        public InAppBillingPurchaseException(PurchaseError error) : base(error.ToString()) { PurchaseError = error; }
-        public PurchaseError PurchaseError { get; }
-    }
+    public class InAppBillingPurchaseException : Exception { }
 
     public interface IInAppBillingVerifyPurchase { }
 

@@ -78,7 +78,6 @@ namespace Android.Views
 
         public void AddView(View child) { child.Parent = this; children.Add(child); }
         public void RemoveAllViews() => children.Clear();
-        public void RemoveView(View child) => children.Remove(child);
         internal override IEnumerable<View> Children => children.ToList();
 
         public override View FindViewById(int id)
@@ -109,7 +108,6 @@ namespace Android.Views
 
     public interface IMenu
     {
-        int Size();
         IMenuItem GetItem(int index);
         IMenuItem FindItem(int id);
     }
@@ -148,7 +146,6 @@ namespace Android.Views
     public sealed class Menu : Java.Lang.Object, IMenu
     {
         internal readonly List<MenuItem> Items = new List<MenuItem>();
-        public int Size() => Items.Count;
         public IMenuItem GetItem(int index) => Items[index];
         public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
 
@@ -431,9 +428,8 @@ namespace Android.Widget
 
         public class QueryTextChangeEventArgs : EventArgs
         {
-            public QueryTextChangeEventArgs(bool handled, string newText) { Handled = handled; NewText = newText; }
+            public QueryTextChangeEventArgs(bool handled) { Handled = handled; }
             public bool Handled { get; set; }
-            public string NewText { get; }
         }
 
         public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
@@ -448,7 +444,7 @@ namespace Android.Widget
         internal void Submit(string query)
         {
             Query = query;
-            QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(false, query));
+            QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(false));
             QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(false, query));
         }
 
@@ -493,7 +489,6 @@ namespace Android.Webkit
         public string Url { get; private set; }
         public string Html { get; private set; }
         public void SetWebViewClient(WebViewClient client) { }
-        public void SetWebChromeClient(WebChromeClient client) { }
         public void LoadUrl(string url) { Url = url; Html = null; }
         public void LoadData(string data, string mimeType, string encoding) { Html = data; Url = null; }
         internal override string Describe() => Url != null ? "url " + Url : Html != null ? "html " + Html.Replace("\n", " ") : "(blank)";

@@ -26,13 +26,14 @@ namespace Volcanoes.Device
 
         static X509Certificate2 trusted;
 
-        /// <summary>The user's root store follows HOME, which is the device's data folder.</summary>
+        /// <summary>The user's root store follows HOME, which is the device's data folder; it keeps only this start's certificate.</summary>
         static void Trust()
         {
             if (trusted == null) return;
             using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
             {
                 store.Open(OpenFlags.ReadWrite);
+                store.RemoveRange(store.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, trusted.Subject, false));
                 store.Add(trusted);
             }
         }

@@ -78,9 +78,8 @@ namespace Volcanoes.Services
         }
 
         /// <summary>
-        /// Quakes at or above the magnitude in the days before the time; with places, only those
-        /// within a place's distance (km) and at or above its magnitude. Newest first, or by
-        /// magnitude.
+        /// Quakes in the days before the time: those at or above the magnitude, plus those within a
+        /// place's distance (km) at or above that place's magnitude. Newest first, or by magnitude.
         /// </summary>
         List<object> Quakes(double magnitude, double days, DateTime time, JArray places, bool newestFirst)
         {
@@ -94,8 +93,8 @@ namespace Volcanoes.Services
                 Link = "http://seismic-feed.example/quakes/" + (i + 1),
                 DateAndTimeUTC = Ago(q)
             })
-            .Where(q => q.Magnitude >= magnitude && q.DateAndTimeUTC <= time && q.DateAndTimeUTC >= time.AddDays(-days))
-            .Where(q => places == null || places.Any(p => q.Magnitude >= (double)p["Magnitude"]
+            .Where(q => q.DateAndTimeUTC <= time && q.DateAndTimeUTC >= time.AddDays(-days))
+            .Where(q => q.Magnitude >= magnitude || places != null && places.Any(p => q.Magnitude >= (double)p["Magnitude"]
                 && HaversineKm((double)p["Latitude"], (double)p["Longitude"], q.Latitude, q.Longitude) <= (double)p["Distance"]));
             return (newestFirst ? list.OrderByDescending(q => q.DateAndTimeUTC) : list.OrderByDescending(q => q.Magnitude)).ToList<object>();
         }

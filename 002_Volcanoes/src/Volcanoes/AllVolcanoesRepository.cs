@@ -239,22 +239,17 @@ namespace Volcanoes
 			Volcanoes.AllVolcanoesRepository.EnsureConnection();
 
             string sql = "select max(Id) from Volcano;";
-			var result = _connection.Query<int>(sql);
-            Console.Write(result.FirstOrDefault());
-            return result.FirstOrDefault();
+			var result = _connection.ExecuteScalar<int>(sql);
+            Console.Write(result);
+            return result;
         }
 
-        /// <summary>
-        /// Ids for new volcanoes start at 1555 and count up per process, so a second run reuses ids
-        /// already inserted.
-        /// </summary>
-        static int max_id = 1555;
 		public static bool AddVolcano(Volcano v)
         {
             Console.WriteLine("AddVolcano: " + v.Name);
 			Volcanoes.AllVolcanoesRepository.EnsureConnection();
             
-            var id = max_id ++;
+            var id = GetMaxId() + 1;
 			string sql = "insert into Volcano (Id, Name, Latitude, Longitude, Elevation, Url, Type) values (?, ?, ?, ?, ?, ?, ?);";
 			int result = _connection.Execute(sql,
                                      id, v.Name, v.Latitude, v.Longitude, v.Elevation, v.Url, v.Type);

@@ -1,4 +1,4 @@
-// Stand-in for the Android host: starting activities (or recording intents sent to other apps),
+// Stand-in for the Android host: starting activities (or recording intents sent to the other apps installed),
 // finishing them, back and up navigation, and the options menu.
 using System;
 using System.Linq;
@@ -14,11 +14,15 @@ namespace Android.StandIn
 
         static ActivityAttribute AttributeOf(Type type) => type.GetCustomAttributes(typeof(ActivityAttribute), false).OfType<ActivityAttribute>().FirstOrDefault();
 
-        /// <summary>An intent for an app activity starts it on the next turn; any other goes to another app.</summary>
+        /// <summary>An intent for an app activity starts it on the next turn; any other goes to another app, if one handles it.</summary>
         public static void StartActivity(Context from, Intent intent)
         {
             if (intent.TargetType == null)
             {
+                // As on a phone with this app and the usual ones: a browser, the store and e-mail.
+                var scheme = intent.Data?.ToString().Split(':')[0];
+                if (intent.Action != Intent.ActionChooser && intent.Action != Intent.ActionSend && scheme != "http" && scheme != "https" && scheme != "market")
+                    throw new ActivityNotFoundException("No Activity found to handle " + intent);
                 lock (IntentsSent) IntentsSent.Add(intent.ToString());
                 return;
             }
@@ -28,7 +32,6 @@ namespace Android.StandIn
                 if (top != null && top.GetType() == intent.TargetType && AttributeOf(intent.TargetType)?.LaunchMode == Android.Content.PM.LaunchMode.SingleTop)
                 {
                     top.Intent = intent;
-                    top.PerformNewIntent(intent);
                     return;
                 }
                 var activity = (Activity)Activator.CreateInstance(intent.TargetType);
@@ -53,7 +56,7 @@ namespace Android.StandIn
             var next = Top;
             if (next != null && !next.Resumed)
             {
-                if (!next.Started) { next.PerformRestart(); next.PerformStart(); }
+                next.PerformStart();
                 next.PerformResume();
             }
         }

@@ -93,7 +93,7 @@ namespace Android.StandIn
             public void OnError(Exception error) { }
         }
 
-        /// <summary>Waits until the UI loop has nothing to do and no request or pool work is pending.</summary>
+        /// <summary>Waits until the UI loop has nothing to do, no request or pool work is pending and no work the app started runs.</summary>
         public static bool WaitIdle(int timeoutMs = 30000)
         {
             var watch = Stopwatch.StartNew();
@@ -102,7 +102,7 @@ namespace Android.StandIn
             while (watch.ElapsedMilliseconds < timeoutMs)
             {
                 var now = Interlocked.Read(ref Host.Ui.Posted);
-                if (Host.Ui.IsIdle && Volatile.Read(ref httpInFlight) <= 0 && ThreadPool.PendingWorkItemCount == 0 && now == posted) quiet++;
+                if (Host.Ui.IsIdle && Host.Ui.AppWorkDone && Volatile.Read(ref httpInFlight) <= 0 && ThreadPool.PendingWorkItemCount == 0 && now == posted) quiet++;
                 else quiet = 0;
                 posted = now;
                 if (quiet >= 6) return true;
@@ -144,7 +144,8 @@ namespace Android.StandIn
                 case "screen": case "wait": case "": break;
                 case "tap":
                     var view = FindView(arg);
-                    if (view.Visibility != ViewStates.Visible) throw new InvalidOperationException(arg + " is not visible");
+                    for (var shown = view; shown != null; shown = shown.Parent)
+                        if (shown.Visibility != ViewStates.Visible) throw new InvalidOperationException(arg + " is not visible");
                     if (view is CompoundButton box) box.Toggle();
                     if (view.HasTouchHandlers) view.PerformTouch();
                     view.PerformClick();
@@ -203,7 +204,8 @@ namespace Android.StandIn
                     else Top.OnBackPressed();
                     break;
                 case "push":
-                    Push(arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(kv => kv.Split('=', 2)).ToDictionary(kv => kv[0], kv => kv.Length > 1 ? kv[1].Replace('_', ' ') : ""));
+                    // key=value pairs; a value in double quotes keeps its spaces.
+                    Push(System.Text.RegularExpressions.Regex.Matches(arg, "([^\\s=]+)=(\"[^\"]*\"|\\S*)").ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value.Trim('"')));
                     break;
                 case "position":
                     var c = arg.Split(' ');
@@ -332,7 +334,8 @@ namespace Android.StandIn
                 sb.AppendLine(indent + "map camera " + map.CameraPosition.Target + " zoom " + map.CameraPosition.Zoom + " bounds " + b.Southwest + " " + b.Northeast);
                 foreach (var m in map.Markers) sb.AppendLine(indent + "  marker " + m);
                 if (map.InfoWindow != null) sb.AppendLine(indent + "  info window \"" + map.InfoWindow.Title + "\": " + map.InfoWindow.Snippet);
-                sb.AppendLine(indent + "  lines " + map.Polylines.Count + ", areas " + map.Polygons.Count + ", circles " + map.Circles.Count
+                sb.AppendLine(indent + "  lines " + map.Polylines.Count + ", areas " + map.Polygons.Count
+                    + (map.Polygons.Count > 0 ? " (fill " + string.Join(", ", map.Polygons.Select(p => "#" + p.FillColor.ToString("X8"))) + ")" : "") + ", circles " + map.Circles.Count
                     + (map.Circles.Count > 0 ? " (radii km " + string.Join(", ", map.Circles.Select(c => Math.Round(c.Radius / 1000, 1).ToString(CultureInfo.InvariantCulture))) + ")" : ""));
             }
             foreach (var c in view.Children) Describe(sb, c, indent + "  ");

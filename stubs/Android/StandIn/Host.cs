@@ -61,11 +61,20 @@ namespace Android.StandIn
     {
         readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         public readonly Thread Thread;
-        int busy;
+        int busy, workers;
         public long Posted;
+
+        // The UI thread's execution context carries this value, and with it every Task.Run, request and
+        // await continuation the app starts from there; it counts the other threads running such work.
+        readonly AsyncLocal<object> appWork;
 
         public Looper()
         {
+            appWork = new AsyncLocal<object>(e =>
+            {
+                if (!e.ThreadContextChanged || Thread.CurrentThread == this.Thread || (e.PreviousValue == null) == (e.CurrentValue == null)) return;
+                Interlocked.Add(ref workers, e.CurrentValue != null ? 1 : -1);
+            });
             Thread = new Thread(Run) { IsBackground = true, Name = "main" };
             Thread.Start();
         }
@@ -73,6 +82,7 @@ namespace Android.StandIn
         void Run()
         {
             SetSynchronizationContext(this);
+            appWork.Value = this;
             foreach (var action in queue.GetConsumingEnumerable())
             {
                 try { action(); }
@@ -82,6 +92,9 @@ namespace Android.StandIn
         }
 
         public bool IsIdle => Volatile.Read(ref busy) == 0;
+
+        /// <summary>No other thread runs work the app started from the UI thread.</summary>
+        public bool AppWorkDone => Volatile.Read(ref workers) == 0;
 
         /// <summary>Posts to the loop; once the device is off, posts are dropped as on a dead looper.</summary>
         public void Enqueue(Action action)
@@ -127,6 +140,7 @@ namespace Android.StandIn
         readonly Dictionary<string, int> byName = new Dictionary<string, int>();
         readonly Dictionary<string, string> strings = new Dictionary<string, string>();
         readonly Dictionary<string, string> colors = new Dictionary<string, string>();
+        readonly Dictionary<string, string[]> arrays = new Dictionary<string, string[]>();
         readonly string dir;
 
         public ResourceTable(Assembly app, string resourcesDir)
@@ -150,6 +164,7 @@ namespace Android.StandIn
                     var name = (string)e.Attribute("name");
                     if (e.Name.LocalName == "string") strings[name] = Unescape(e.Value);
                     if (e.Name.LocalName == "color") colors[name] = e.Value.Trim();
+                    if (e.Name.LocalName == "string-array") arrays[name] = e.Elements("item").Select(i => Unescape(i.Value)).ToArray();
                 }
         }
 
@@ -168,6 +183,9 @@ namespace Android.StandIn
         }
 
         public string Text(string value) => value != null && value.StartsWith("@string/") ? GetString(Ref(value)) : value;
+
+        /// <summary>The items of a string-array named by a reference such as "@array/radii", or none.</summary>
+        public string[] Array(string reference) => reference != null && arrays.TryGetValue(reference.Substring(reference.IndexOf('/') + 1), out var a) ? a : new string[0];
 
         public string GetString(int id)
         {

@@ -45,13 +45,7 @@ namespace com.brilavan.adapters
             }
 
             var item = _items[position];
-            // An icon that is missing or does not decode leaves the image as the layout has it.
-            if (item.Icon != null && item.Icon.Length > 0)
-            {
-                Bitmap bitmap = BitmapFactory.DecodeByteArray(item.Icon, 0, item.Icon.Length);
-                if (bitmap != null)
-                    view.FindViewById<ImageView>(Resource.Id.imageView1).SetImageBitmap(bitmap);
-            }
+            view.FindViewById<ImageView>(Resource.Id.imageView1).SetImageBitmap(BitmapFactory.DecodeByteArray(item.Icon, 0, item.Icon.Length));
             view.FindViewById<TextView>(Resource.Id.textView1).Text = item.Name;
             view.FindViewById<TextView>(Resource.Id.textView2).Text = item.Description;
 

@@ -17,12 +17,8 @@ namespace com.brilavan.volcanoes
             base.OnCreate(savedInstanceState);
             SetContentView(LayoutResource);
 
-            var toolbar = FindViewById<Toolbar>(Resource.Id.toolbar);
-            if (toolbar != null)
-            {
-                SetSupportActionBar(toolbar);
-                SupportActionBar.SetDisplayHomeAsUpEnabled(true);
-            }
+            SetSupportActionBar(FindViewById<Toolbar>(Resource.Id.toolbar));
+            SupportActionBar.SetDisplayHomeAsUpEnabled(true);
         }
     }
 }

@@ -27,6 +27,9 @@ namespace com.brilavan.volcanoes
         {
             base.OnCreateView(inflater, container, savedInstanceState);
 
+            //Ensure ActiveVolcanoes are read
+            ActiveVolcanoesRepository.EnsureActiveVolcanoes();
+
             //Get data
             Volcanoes = ActiveVolcanoesRepository.ActiveVolcanoes ?? new List<Volcano>();
 
@@ -41,9 +44,6 @@ namespace com.brilavan.volcanoes
             //Gui
             this.HasOptionsMenu = true;
             var view = inflater.Inflate(Resource.Layout.Volcanoes, null);
-
-            //Ensure ActiveVolcanoes are read
-            ActiveVolcanoesRepository.EnsureActiveVolcanoes();
 
             //Title and sub-title
             UpdateTitle();

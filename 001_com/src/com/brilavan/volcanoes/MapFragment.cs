@@ -20,8 +20,10 @@ namespace com.brilavan.volcanoes
     {
         const int BoundariesColor = unchecked((int)0xFFFF6600);
         const int RingsColor = unchecked((int)0xFF3F51B5);
-        const int AshFillColor = 0x55808080;
-        const int AshStrokeColor = unchecked((int)0xFF808080);
+
+        // The legend's ash colours: the observed area as its "unknown" row (e34c26), then 6 h (lgred),
+        // 12 h (e34c26) and 18 h (dkred2).
+        static readonly int[] AshColors = { 0xE34C26, 0xFF8080, 0xE34C26, 0x8B0000 };
 
         static readonly int[] QuakeIcons =
         {
@@ -32,8 +34,10 @@ namespace com.brilavan.volcanoes
         MapView mapView;
         LinearLayout adView;
         GoogleMap map;
-        (double, double, double, double) shownBounds;
+        double shownSouth, shownNorth, shownWest, shownEast;
         readonly List<Marker> volcanoMarkers = new List<Marker>();
+        readonly List<Marker> quakeMarkers = new List<Marker>();
+        readonly List<Circle> rings = new List<Circle>();
         readonly Dictionary<string, Volcano> volcanoes = new Dictionary<string, Volcano>();
         readonly Dictionary<string, Airport> airports = new Dictionary<string, Airport>();
 
@@ -93,8 +97,8 @@ namespace com.brilavan.volcanoes
 
             // Asked before the map is ready, so a first start requests the location permission first.
             var position = com.brilavan.utils.LocationHelper.GetCurrentLocation();
-            Volcano.CurrentLatitude = position.Latitude;
-            Volcano.CurrentLongitude = position.Longitude;
+            Volcano.CurrentLatitude = com.brilavan.utils.LocationHelper.CurrentLatitude = position.Latitude;
+            Volcano.CurrentLongitude = com.brilavan.utils.LocationHelper.CurrentLongitude = position.Longitude;
 
             mapView = view.FindViewById<MapView>(Resource.Id.map);
             mapView.OnCreate(savedInstanceState);
@@ -109,10 +113,17 @@ namespace com.brilavan.volcanoes
             return view;
         }
 
-        public override void OnResume()
+        public override async void OnResume()
         {
             base.OnResume();
             mapView.OnResume();
+
+            // Pro Features may have changed the rings and quakes since the map drew them.
+            if (map != null)
+            {
+                DrawRings(new LatLng(Volcano.CurrentLatitude, Volcano.CurrentLongitude));
+                await DrawQuakes();
+            }
         }
 
         public override void OnPause()
@@ -149,8 +160,8 @@ namespace com.brilavan.volcanoes
 
             // The user's position is the reference of every distance the app shows.
             var position = com.brilavan.utils.LocationHelper.GetCurrentLocation();
-            Volcano.CurrentLatitude = position.Latitude;
-            Volcano.CurrentLongitude = position.Longitude;
+            Volcano.CurrentLatitude = com.brilavan.utils.LocationHelper.CurrentLatitude = position.Latitude;
+            Volcano.CurrentLongitude = com.brilavan.utils.LocationHelper.CurrentLongitude = position.Longitude;
 
             var toSelect = LocationToSelect;
             LocationToSelect = null;
@@ -175,18 +186,21 @@ namespace com.brilavan.volcanoes
         void ShowVolcanoesInView()
         {
             var bounds = map.Projection.VisibleRegion.LatLngBounds;
-            var box = (bounds.Southwest.Latitude, bounds.Northeast.Latitude, bounds.Southwest.Longitude, bounds.Northeast.Longitude);
+            double south = bounds.Southwest.Latitude, north = bounds.Northeast.Latitude, west = bounds.Southwest.Longitude, east = bounds.Northeast.Longitude;
             // An idle camera over the same area keeps the markers and any open info window.
-            if (box == shownBounds)
+            if (south == shownSouth && north == shownNorth && west == shownWest && east == shownEast)
                 return;
-            shownBounds = box;
+            shownSouth = south;
+            shownNorth = north;
+            shownWest = west;
+            shownEast = east;
 
             foreach (var marker in volcanoMarkers)
                 marker.Remove();
             volcanoMarkers.Clear();
             volcanoes.Clear();
 
-            foreach (var volcano in AllVolcanoesRepository.GetAllVolcanoes(box.Item1, box.Item2, box.Item3, box.Item4))
+            foreach (var volcano in AllVolcanoesRepository.GetAllVolcanoes(south, north, west, east))
                 AddVolcanoMarker(volcano);
         }
 
@@ -245,6 +259,10 @@ namespace com.brilavan.volcanoes
 
         void DrawRings(LatLng center)
         {
+            foreach (var ring in rings)
+                ring.Remove();
+            rings.Clear();
+
             int count = LeadingNumber(MyApplication.AppContext.GetPrefs().GetString("rings_count", null), 5);
 
             // "nmi" is tested before "mi", which it contains; a value with neither is in kilometres.
@@ -256,7 +274,7 @@ namespace com.brilavan.volcanoes
                 km = DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(false, km);
 
             for (int i = 1; i <= count; i++)
-                map.AddCircle(new CircleOptions().InvokeCenter(center).InvokeRadius(i * km * 1000).InvokeStrokeColor(RingsColor));
+                rings.Add(map.AddCircle(new CircleOptions().InvokeCenter(center).InvokeRadius(i * km * 1000).InvokeStrokeColor(RingsColor)));
         }
 
         void DrawAirports()
@@ -275,11 +293,13 @@ namespace com.brilavan.volcanoes
         {
             foreach (var record in await VaacRepository.GetLocations())
             {
-                foreach (var area in new[] { record.ObsVaCldArea, record.ObsVaCld6HrsArea, record.ObsVaCld12HrsArea, record.ObsVaCld18HrsArea })
+                var areas = new[] { record.ObsVaCldArea, record.ObsVaCld6HrsArea, record.ObsVaCld12HrsArea, record.ObsVaCld18HrsArea };
+                for (int i = 0; i < areas.Length; i++)
                 {
+                    var area = areas[i];
                     if (area == null || area.Points.Count < 3)
                         continue;
-                    var options = new PolygonOptions().InvokeFillColor(AshFillColor).InvokeStrokeColor(AshStrokeColor);
+                    var options = new PolygonOptions().InvokeFillColor(0x55000000 | AshColors[i]).InvokeStrokeColor(unchecked((int)0xFF000000) | AshColors[i]);
                     foreach (var point in area.Points)
                         options.Add(new LatLng(point.Latitude, point.Longitude));
                     map.AddPolygon(options);
@@ -294,23 +314,28 @@ namespace com.brilavan.volcanoes
             // The repository blocks until the feed answers, so it runs off the UI thread.
             var quakes = await Task.Run(() => QuakesRepository.GetQuakesList(locations, magnitude));
 
+            foreach (var marker in quakeMarkers)
+                marker.Remove();
+            quakeMarkers.Clear();
             foreach (var quake in quakes)
             {
                 int band = Math.Max(1, Math.Min(8, (int)Math.Floor(quake.Magnitude)));
-                map.AddMarker(new MarkerOptions().SetPosition(new LatLng(quake.Latitude, quake.Longitude)).SetTitle(quake.Name)
+                quakeMarkers.Add(map.AddMarker(new MarkerOptions().SetPosition(new LatLng(quake.Latitude, quake.Longitude)).SetTitle(quake.Name)
                     .SetSnippet(MyApplication.AppContext.GetString(Resource.String.Magnitude) + " " + quake.Magnitude + ", " + quake.TimeUtc)
-                    .SetIcon(BitmapDescriptorFactory.FromResource(QuakeIcons[band - 1])));
+                    .SetIcon(BitmapDescriptorFactory.FromResource(QuakeIcons[band - 1]))));
             }
         }
 
         void MapOnInfoWindowClick(object sender, GoogleMap.InfoWindowClickEventArgs e)
         {
-            if (volcanoes.TryGetValue(e.Marker.Id, out var volcano))
+            Volcano volcano;
+            Airport airport;
+            if (volcanoes.TryGetValue(e.Marker.Id, out volcano))
             {
                 DetailsActivity.SelectedVolcano = volcano;
                 StartActivity(new Intent(Activity, typeof(DetailsActivity)));
             }
-            else if (airports.TryGetValue(e.Marker.Id, out var airport))
+            else if (airports.TryGetValue(e.Marker.Id, out airport))
             {
                 AirportDetailActivity.SelectedAirport = airport;
                 StartActivity(new Intent(Activity, typeof(AirportDetailActivity)));

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Android.App;
 using Firebase.Messaging;
@@ -30,21 +29,15 @@ namespace com.brilavan.volcanoes
         }
 
         /// <summary>
-        /// Registers only a token that differs from the stored one, and stores it once registered.
+        /// Registers the token at each start and on each new token (the alert server takes the same
+        /// token again), so a registration that failed is made again, and stores it.
         /// </summary>
         static void RegisterToken(string token)
         {
-            if (string.IsNullOrEmpty(token) || token == HomeView.RegistrationId)
+            if (string.IsNullOrEmpty(token))
                 return;
-            try
-            {
-                TokenRegistrationHelper.Register(new List<string> { GeoNamesHelper.GetAppLanguage() }, token, "android");
-                HomeView.RegistrationId = token;
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("Failed to register the push token: " + ex.Message);
-            }
+            TokenRegistrationHelper.Register(new List<string> { GeoNamesHelper.GetAppLanguage() }, token, "android");
+            HomeView.RegistrationId = token;
         }
     }
 }

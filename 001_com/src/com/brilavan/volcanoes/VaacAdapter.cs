@@ -53,12 +53,12 @@ namespace com.brilavan.volcanoes
         }
 
         /// <summary>
-        /// The icon of an aviation colour code (case and surrounding spaces ignored); an unknown or
-        /// missing code gives the unknown-colour icon.
+        /// The icon of an aviation colour code; an unknown or missing code gives the unknown-colour
+        /// icon.
         /// </summary>
         public static int GetImage(string aviationColorCode)
         {
-            switch ((aviationColorCode ?? string.Empty).Trim().ToUpperInvariant())
+            switch (aviationColorCode)
             {
                 case "RED":
                     return Resource.Drawable.RedIcon;
@@ -69,7 +69,6 @@ namespace com.brilavan.volcanoes
                 case "GREEN":
                     return Resource.Drawable.GreenIcon;
                 case "GREY":
-                case "GRAY":
                     return Resource.Drawable.GreyIcon;
                 case "UNASSIGNED":
                     return Resource.Drawable.UnassignedColorIcon;

@@ -27,7 +27,6 @@ namespace BrilaVan.Utils.DataContracts
         public class RootObject
         {
             public List<Result> results { get; set; }
-            public string status { get; set; }
         }
     }
 }

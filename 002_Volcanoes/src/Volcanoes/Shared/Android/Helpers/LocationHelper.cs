@@ -157,15 +157,15 @@ namespace Volcanoes.Shared.Android.Helpers
 
         private static async void SendLocationsToServer()
         {
-            // The flag is cleared before the upload, so a change made during the upload is sent on
-            // the next tick.
+            // The flag is cleared only after the upload completes, so a tick during the upload can
+            // send the list again.
             if (!_hasChanges)
                 return;
 
-			_hasChanges = false;
             var deviceToken = com.brilavan.utils.Setting.GetSetting("RegistrationId");
 			await Task.Run(() => TokenRegistrationHelper.UpdateLocationsForToken(deviceToken, _locations));
 
+			_hasChanges = false;
 			_dateSync = DateTime.Now;
 			SaveLocationsToSettings();
 		}

@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
-using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.StandIn;
 using BrilaVan.Marketing;
 using com.brilavan.volcanoes;
 using SQLite;
+using Volcanoes.Device;
 using Xunit;
 
 namespace Volcanoes.Tests
@@ -29,7 +28,7 @@ namespace Volcanoes.Tests
         {
             lock (gate)
             {
-                var services = TestDevice.Services;
+                _ = TestDevice.Services;
                 if (dir == null)
                 {
                     dir = TestDevice.NewDataDir();
@@ -38,33 +37,23 @@ namespace Volcanoes.Tests
                     Host.AppDir = AppContext.BaseDirectory;
                     Host.Application = new Android.App.Application();
                     AssetsHelper.ApplicationContext = Host.Application;
-                    Environment.SetEnvironmentVariable("HOME", dir);
-                    using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
-                    {
-                        store.Open(OpenFlags.ReadWrite);
-                        store.Add(X509CertificateLoader.LoadCertificate(services.Certificate.Export(X509ContentType.Cert)));
-                    }
                 }
                 Environment.SetEnvironmentVariable("HOME", dir);
+                // A device started since may have trusted another certificate of the same name.
+                DeviceHost.Trust();
                 return Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             }
         }
     }
 
-    /// <summary>The app loaded afresh on the same data folder, as a new process of the upkeep calls would.</summary>
-    sealed class NewProcess : AssemblyLoadContext
+    public class UpkeepTests
     {
-        public NewProcess() : base("upkeep", true) { }
-
-        protected override Assembly Load(AssemblyName name)
+        /// <summary>Runs upkeep calls as a new process would: the app loaded afresh, as the device host loads it, on the same data folder.</summary>
+        static void InNewProcess(string typeName, params string[] methods)
         {
-            return name.Name == "Volcanoes" || name.Name == "Android.StandIn" || name.Name.StartsWith("SQLite") ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
-        }
-
-        public void Call(string typeName, params string[] methods)
-        {
-            var standIn = LoadFromAssemblyName(new AssemblyName("Android.StandIn"));
-            var app = LoadFromAssemblyName(new AssemblyName("Volcanoes"));
+            var context = new DeviceHost.DeviceLoadContext();
+            var standIn = context.LoadFromAssemblyName(new AssemblyName("Android.StandIn"));
+            var app = context.LoadFromAssemblyName(new AssemblyName("Volcanoes"));
             var device = standIn.GetType("Android.StandIn.Device", true);
             device.GetMethod("Boot").Invoke(null, new object[] { Path.GetDirectoryName(DefaultContextApp.Use()), AppContext.BaseDirectory });
             // As DefaultContextApp does: the repositories reach the assets through the application.
@@ -76,10 +65,7 @@ namespace Volcanoes.Tests
             }
             finally { device.GetMethod("Stop").Invoke(null, null); }
         }
-    }
 
-    public class UpkeepTests
-    {
         [Fact]
         public void AirportsUpdateAddsNewAirportsAndUpdatesKnownOnes()
         {
@@ -100,8 +86,8 @@ namespace Volcanoes.Tests
             var dir = DefaultContextApp.Use();
             // As on a phone in use: the second opening of the user database stores its version, and
             // from then on the volcano database is kept between starts instead of copied again.
-            new NewProcess().Call("Volcanoes.UserRepository", "EnsureDatabase", "EnsureDatabase");
-            new NewProcess().Call("Volcanoes.AllVolcanoesRepository", "UpdateDatabase");
+            InNewProcess("Volcanoes.UserRepository", "EnsureDatabase", "EnsureDatabase");
+            InNewProcess("Volcanoes.AllVolcanoesRepository", "UpdateDatabase");
             using (var db = new SQLiteConnection(Path.Combine(dir, "VolcanoesData.db")))
             {
                 Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM Volcano WHERE Name = ?", "Villarrica"));
@@ -113,7 +99,7 @@ namespace Volcanoes.Tests
             // A later run adds a volcano the database lacks again after the last one.
             using (var db = new SQLiteConnection(Path.Combine(dir, "VolcanoesData.db")))
                 db.Execute("DELETE FROM Volcano WHERE Name = ?", "Villarrica");
-            new NewProcess().Call("Volcanoes.AllVolcanoesRepository", "UpdateDatabase");
+            InNewProcess("Volcanoes.AllVolcanoesRepository", "UpdateDatabase");
             using (var db = new SQLiteConnection(Path.Combine(dir, "VolcanoesData.db")))
                 Assert.Equal(db.ExecuteScalar<int>("SELECT MAX(Id) FROM Volcano"), db.ExecuteScalar<int>("SELECT Id FROM Volcano WHERE Name = ?", "Villarrica"));
         }

@@ -27,7 +27,7 @@ namespace Volcanoes.Device
         static X509Certificate2 trusted;
 
         /// <summary>The user's root store follows HOME, which is the device's data folder; it keeps only this start's certificate.</summary>
-        static void Trust()
+        public static void Trust()
         {
             if (trusted == null) return;
             using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
@@ -38,7 +38,8 @@ namespace Volcanoes.Device
             }
         }
 
-        sealed class DeviceLoadContext : AssemblyLoadContext
+        /// <summary>Loads the device's assemblies afresh, as a new process would.</summary>
+        public sealed class DeviceLoadContext : AssemblyLoadContext
         {
             public DeviceLoadContext() : base("device") { }
             protected override Assembly Load(AssemblyName name)

@@ -52,13 +52,14 @@ namespace Volcanoes.Tests
                 device.WaitFor("marker Etna");
                 device.Run("map info Etna");
                 device.Run("tap btnMoreInfo");
+                Assert.Contains("menu: View in Browser [action_custom_button]", device.Screen);
                 var screen = device.Run("menu action_custom_button");
                 Assert.Contains("intent sent: android.intent.action.VIEW https://volcano.example/etna.html", screen);
 
                 device.Run("up");
                 device.Run("up");
                 device.Run("drawer nav_list");
-                device.Run("row grid 1");
+                Assert.Contains("menu: Show on Map [action_custom_button]", device.Run("row grid 1"));
                 screen = device.Run("menu action_custom_button");
                 Assert.Contains("fragment MapFragment", screen);
                 Assert.Contains("map camera 38.789,15.213 zoom 8", screen);

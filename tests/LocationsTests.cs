@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Text.Json;
+using System.Threading;
 using Volcanoes.Device;
 using Xunit;
 
@@ -69,10 +71,13 @@ namespace Volcanoes.Tests
                 device.Run("tap AlerSoundLayout");
                 var screen = device.Run("row CurrentItemGrid 2 rowLayout");
                 Assert.Contains("recorded: sound played", screen);
+                Assert.Contains("recorded: player released", screen);
                 Assert.DoesNotContain("\"Vibration\"", screen);
                 device.Run("back");
                 device.Run("tap DistanceLayout");
-                device.Run("type DistanceCustomValueText 75");
+                // A decimal is rounded to whole km; a lone minus sign is no number and changes nothing.
+                device.Run("type DistanceCustomValueText 75.4");
+                device.Run("type DistanceCustomValueText -");
                 screen = device.Run("back");
                 Assert.Contains("[AlerLevelValueLabel] TextView \"All alerts\"", screen);
                 Assert.Contains("[AlerSoundValueLabel] TextView \"Siren\"", screen);
@@ -82,6 +87,29 @@ namespace Volcanoes.Tests
                 device.Run("type NameEditText Home");
                 Assert.Contains("[LocationTitle] TextView \"Home\"", device.Run("back"));
                 Synced(device, token, "\"Name\":\"Home\"");
+            }
+        }
+
+        [Fact]
+        public void APlaceAddedWhileTheAlertServerIsDownIsKeptUnsentAndSentWhenItIsBack()
+        {
+            using (var device = TestDevice.Launch())
+            {
+                var token = File.ReadAllText(Path.Combine(device.DataDir, "firebase_token")).Trim();
+                device.Run("drawer nav_followers");
+                device.Run("menu action_editLocation");
+                device.Run("menu action_addLocation");
+                device.Run("search Naples");
+                TestDevice.WithServicesDown(() =>
+                {
+                    device.Run("row grid 0");
+                    // As the next start reads it: the place is stored as not sent yet.
+                    var prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(device.DataDir, "shared_prefs", "Volcanoes.json"))).RootElement;
+                    Assert.True(prefs.GetProperty("LocationsHasChanges").GetBoolean());
+                    // The sync timer ticks every second, so it tries and fails while the server is down.
+                    Thread.Sleep(2500);
+                });
+                Synced(device, token, "\"Name\":\"Naples, Metropolitan City of Naples, Italy\"");
             }
         }
 

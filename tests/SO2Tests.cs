@@ -45,6 +45,34 @@ namespace Volcanoes.Tests
         }
 
         [Fact]
+        public void AFailedImageKeepsTheFrameAndFailedRecordsShowTheDialogAndNothingPlays()
+        {
+            using (var device = TestDevice.Launch(start: false))
+            {
+                device.MarkOwnedForTest("volcanoes_pro_features");
+                device.Start();
+                device.Run("drawer nav_so2");
+                device.Run("row gridview 0");
+                TestDevice.WithServicesDown(() =>
+                {
+                    var screen = device.Run("row SO2RecordTable 2");
+                    Assert.Equal("2", SelectedRow(screen));
+                    Assert.Contains("[ImageView1] ImageView bitmap png", screen);
+                    Assert.DoesNotContain("exception:", screen);
+
+                    device.Run("back");
+                    screen = device.Run("row gridview 1");
+                    Assert.Contains("activity SO2DetailActivity title \"Japan\"", screen);
+                    Assert.Contains("Could not load the SO2 records for this region.", screen);
+                    Assert.DoesNotContain("row 0:", screen);
+                    device.Run("dialog negative");
+                    screen = device.Run("menu SO2RecordsPlay");
+                    Assert.DoesNotContain("exception:", screen);
+                });
+            }
+        }
+
+        [Fact]
         public void EmptyRegionsAnswerShowsTheErrorDialog()
         {
             var data = TestDevice.NewDataDir();

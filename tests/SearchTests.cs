@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace Volcanoes.Tests
@@ -36,6 +38,32 @@ namespace Volcanoes.Tests
                 Assert.Contains("fragment MapFragment", screen);
                 Assert.Contains("map camera 31.593,130.657 zoom 8", screen);
                 Assert.Contains("info window \"Sakurajima\"", screen);
+            }
+        }
+
+        [Fact]
+        public void AFailedSearchKeepsTheResultsTapsSelectAndAFailedPlaceSearchKeepsTheScreen()
+        {
+            using (var device = TestDevice.Launch())
+            {
+                device.WaitFor("marker Etna");
+                device.Run("drawer nav_search");
+                Assert.Matches("row 0: .*\"Etna\"", device.Run("search Etna"));
+                var searched = DateTime.Now;
+                TestDevice.WithServicesDown(() =>
+                {
+                    // A submit within a second of the last one is dropped.
+                    SpinWait.SpinUntil(() => DateTime.Now > searched.AddSeconds(1.5));
+                    Assert.Matches("row 0: .*\"Etna\"", device.Run("search Vesuvius"));
+                    Assert.Contains("info window \"Etna\"", device.Run("row grid 0"));
+
+                    device.Run("drawer nav_followers");
+                    device.Run("menu action_editLocation");
+                    device.Run("menu action_addLocation");
+                    var screen = device.Run("search Naples");
+                    Assert.Contains("activity LocationSearchActivity", screen);
+                    Assert.DoesNotContain("exception:", screen);
+                });
             }
         }
     }

@@ -60,7 +60,7 @@ namespace Volcanoes.Tests
             closed.Start();
             var port = ((IPEndPoint)closed.LocalEndpoint).Port;
             closed.Stop();
-            System.Net.Http.HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
+            DeviceHost.UseServices(port, certificate);
             try { action(); }
             finally { DeviceHost.UseServices(services.Port, certificate); }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -66,15 +67,27 @@ namespace Volcanoes.Tests
             finally { device.GetMethod("Stop").Invoke(null, null); }
         }
 
+        /// <summary>Runs the action on a device set to German, which writes a decimal comma.</summary>
+        static void InGerman(Action action)
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { action(); }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
         [Fact]
         public void AirportsUpdateAddsNewAirportsAndUpdatesKnownOnes()
         {
             var dir = DefaultContextApp.Use();
             AirportsRepository.EnsureDatabase();
-            AirportsRepository.UpdateDatabase();
+            // With the site down, the update gives up after trying each page again once.
+            TestDevice.WithServicesDown(() => Assert.True(Task.Run(AirportsRepository.UpdateDatabase).Wait(TimeSpan.FromSeconds(60))));
+            InGerman(AirportsRepository.UpdateDatabase);
             using (var db = new SQLiteConnection(Path.Combine(dir, "Airports.db")))
             {
                 Assert.Equal("Los Angeles International Airport", db.ExecuteScalar<string>("SELECT Name FROM Airport WHERE ICAO = ?", "KLAX"));
+                Assert.Equal(33.9425, db.ExecuteScalar<double>("SELECT Latitude FROM Airport WHERE ICAO = ?", "KLAX"), 3);
                 Assert.Equal(83884000, db.ExecuteScalar<int>("SELECT Passengers2016 FROM Airport WHERE ICAO = ?", "EGLL"));
                 Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM Airport WHERE ICAO = ?", "EGLL"));
             }
@@ -87,10 +100,13 @@ namespace Volcanoes.Tests
             // As on a phone in use: the second opening of the user database stores its version, and
             // from then on the volcano database is kept between starts instead of copied again.
             InNewProcess("Volcanoes.UserRepository", "EnsureDatabase", "EnsureDatabase");
-            InNewProcess("Volcanoes.AllVolcanoesRepository", "UpdateDatabase");
+            InGerman(() => InNewProcess("Volcanoes.AllVolcanoesRepository", "UpdateDatabase"));
             using (var db = new SQLiteConnection(Path.Combine(dir, "VolcanoesData.db")))
             {
                 Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM Volcano WHERE Name = ?", "Villarrica"));
+                // South and west of the page's unsigned numbers, read with their decimal dot.
+                Assert.Equal(-39.42, db.ExecuteScalar<double>("SELECT Latitude FROM Volcano WHERE Name = ?", "Villarrica"), 3);
+                Assert.Equal(-71.93, db.ExecuteScalar<double>("SELECT Longitude FROM Volcano WHERE Name = ?", "Villarrica"), 3);
                 Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM Volcano WHERE Name = ?", "Cotopaxi"));
                 Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM Volcano WHERE Name = ?", "Hekla"));
                 Assert.Equal(37, db.ExecuteScalar<int>("SELECT COUNT(*) FROM Volcano"));

@@ -87,6 +87,9 @@ namespace Android.Graphics
             return null;
         }
     }
+
+    /// <summary>The pixel formats a drawable's opacity is given in.</summary>
+    public enum Format { Translucent = -3 }
 }
 
 namespace Android.Graphics.Drawables

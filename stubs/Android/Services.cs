@@ -350,6 +350,13 @@ namespace Android.Media
             if (Host.Res.TypeOf(resId) != "raw" || !Host.Res.HasFile(resId)) return null;
             return new MediaPlayer { resId = resId };
         }
-        public void Start() => Host.Record("sound played @raw/" + Host.Res.Name(resId));
+        public event EventHandler Completion;
+        /// <summary>The clip plays at once and has ended by the next turn of the UI thread.</summary>
+        public void Start()
+        {
+            Host.Record("sound played @raw/" + Host.Res.Name(resId));
+            Host.Ui.Enqueue(() => Completion?.Invoke(this, EventArgs.Empty));
+        }
+        public void Release() => Host.Record("player released @raw/" + Host.Res.Name(resId));
     }
 }

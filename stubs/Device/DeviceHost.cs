@@ -21,6 +21,10 @@ namespace Volcanoes.Device
         public static void UseServices(int proxyPort, X509Certificate2 certificate)
         {
             System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:" + proxyPort);
+            // WebClient takes its proxy from here, which otherwise keeps the first one it read.
+#pragma warning disable SYSLIB0014
+            System.Net.WebRequest.DefaultWebProxy = System.Net.Http.HttpClient.DefaultProxy;
+#pragma warning restore SYSLIB0014
             trusted = X509CertificateLoader.LoadCertificate(certificate.Export(X509ContentType.Cert));
         }
 

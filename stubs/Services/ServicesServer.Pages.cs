@@ -33,10 +33,9 @@ namespace Volcanoes.Services
                     return NotFound;
                 double lat = (double)v["Latitude"], lon = (double)v["Longitude"];
                 int metres = (int)v["Elevation"];
-                // The app keeps the numbers as captured and ignores the hemisphere letters, so the
-                // numbers carry the sign.
+                // Unsigned numbers; the hemisphere letters give the sign.
                 var box = string.Format(Inv, "<div class=\"volcanobox\">\n<div class=\"small\"> {0} m ({1} ft)<br />{2}, {3:0.000}°{4} / {5:0.000}°{6}</div>\n</div>",
-                    metres, (int)Math.Round(metres / 0.3048), WebUtility.HtmlEncode((string)v["Region"]), lat, lat < 0 ? "S" : "N", lon, lon < 0 ? "W" : "E");
+                    metres, (int)Math.Round(metres / 0.3048), WebUtility.HtmlEncode((string)v["Region"]), Math.Abs(lat), lat < 0 ? "S" : "N", Math.Abs(lon), lon < 0 ? "W" : "E");
                 return Html(Page((string)v["Name"], "<h1>" + WebUtility.HtmlEncode((string)v["Name"]) + "</h1>\n" + box));
             });
         }

@@ -37,15 +37,17 @@ namespace Volcanoes
 			// effect after the local copy is deleted.
 			if (File.Exists(databasePath))
             {
+				resourceStream.Close();
 				return;
             }
             
             if (!File.Exists(databasePath))
             {
-                // The file is created empty before the copy; if CopyTo throws, a partial file
-                // stays behind and the check above skips it on every later run.
+                // The file is created empty before the copy; if CopyTo throws, the partial file is
+                // deleted, so the next run copies again.
                 var databaseFileStream = File.Create(databasePath);
-                resourceStream.CopyTo(databaseFileStream);
+                try { resourceStream.CopyTo(databaseFileStream); }
+                catch { databaseFileStream.Close(); File.Delete(databasePath); throw; }
                 if (databaseFileStream != null) databaseFileStream.Close();
             }
             if (resourceStream != null) resourceStream.Close();
@@ -239,8 +241,9 @@ namespace Volcanoes
         {            
             Console.WriteLine("GetAllAirports");
 			List<Airport> airports = new List<Airport>();
-            // Pages 1 to 23 are fetched; a failed page is retried by stepping the counter back, so
-            // a page that always fails loops forever.
+            // Pages 1 to 23 are fetched; a failed page is retried once by stepping the counter
+            // back, and skipped when it fails again.
+            int retriedPage = 0;
             for (int page = 1; page <= 23; page++)
             {
                 try
@@ -251,7 +254,11 @@ namespace Volcanoes
                 catch(Exception ex)
                 {
                     Console.WriteLine("Failed to get page with error: " + ex.Message);
-                    page--;
+                    if (retriedPage != page)
+                    {
+                        retriedPage = page;
+                        page--;
+                    }
                 }
             }
             return airports;
@@ -337,10 +344,9 @@ namespace Volcanoes
 
 			if (!string.IsNullOrEmpty(latitude) && !string.IsNullOrEmpty(longitude))
 			{
-				// Parsed with the current culture, so a device using a decimal comma misreads
-				// "51.47".
-				a.Latitude = double.Parse(latitude);
-				a.Longitude =  double.Parse(longitude);
+				// The page writes a decimal dot whatever the device culture.
+				a.Latitude = double.Parse(latitude, CultureInfo.InvariantCulture);
+				a.Longitude =  double.Parse(longitude, CultureInfo.InvariantCulture);
 			}
 			else
 			{

@@ -31,6 +31,7 @@ namespace Volcanoes
 			if (File.Exists(databasePath) && 
 				UserRepository.GetDatabaseVersion() >= new Version(1, 5,0))
             {
+				resourceStream.Close();
 				return;
             }
             
@@ -293,7 +294,7 @@ namespace Volcanoes
                 //<div class="volcanobox">
                 //<div class="small">site/volcano page (e.g. comments, description, intensity, history, earthquake, analysis, weather satellite, maps):<br />
                 //5393 m (17697 ft), 28.924° N / 90.791° W</div>
-                string patternCoords = "<div class=\"volcanobox\">\\s?<div class=\"small\">(?:.+)(?:m|f|ft|ft.|feet)?\\)?\\s?<br \\/>(?:\\D+),\\s([\\d\\.\\-]+)\\°[NS]\\s\\/\\s([\\d\\.\\-]+)\\°[WE]";
+                string patternCoords = "<div class=\"volcanobox\">\\s?<div class=\"small\">(?:.+)(?:m|f|ft|ft.|feet)?\\)?\\s?<br \\/>(?:\\D+),\\s([\\d\\.\\-]+)\\°(?<ns>[NS])\\s\\/\\s([\\d\\.\\-]+)\\°(?<we>[WE])";
                 // Elevation is the first number in the small box, with an optional "?" or "+" and
                 // " m" after it.
                 string patternElevation = @"<div class=""volcanobox"">\s?<div class=""small"">(?:\D+)?\s([\d\-\,]+)?(?:\?|\+)?(?:\sm)?";
@@ -319,6 +320,11 @@ namespace Volcanoes
                                 latitude = m.Groups [1].Value;
                             if (m.Groups [2].Success)
                                 longitude = m.Groups [2].Value;
+                            // The numbers are unsigned: south and west make them negative.
+                            if (m.Groups ["ns"].Value == "S")
+                                latitude = "-" + latitude;
+                            if (m.Groups ["we"].Value == "W")
+                                longitude = "-" + longitude;
                             
                             m = System.Text.RegularExpressions.Regex.Match(document, patternElevation);
                             if (m.Groups [1].Success)
@@ -336,10 +342,9 @@ namespace Volcanoes
 
                             if (!string.IsNullOrEmpty(latitude) && !string.IsNullOrEmpty(longitude))
                             {
-                                // Parsed with the current culture, so a decimal comma setting
-                                // misreads the coordinates.
-                                v.Latitude = double.Parse(latitude);
-                                v.Longitude =  double.Parse(longitude);
+                                // The page writes a decimal dot whatever the device culture.
+                                v.Latitude = double.Parse(latitude, System.Globalization.CultureInfo.InvariantCulture);
+                                v.Longitude =  double.Parse(longitude, System.Globalization.CultureInfo.InvariantCulture);
 
                             }
                             else

@@ -30,12 +30,15 @@ namespace Volcanoes
             // An existing file is never replaced by a newer bundled database.
             if (File.Exists(databasePath))
             {
+               resourceStream.Close();
                return;                
             }
             if (!File.Exists(databasePath))
             {
                 var databaseFileStream = File.Create(databasePath);
-                resourceStream.CopyTo(databaseFileStream);
+                // A copy that fails part-way leaves no file, so the next run copies again.
+                try { resourceStream.CopyTo(databaseFileStream); }
+                catch { databaseFileStream.Close(); File.Delete(databasePath); throw; }
                 if (databaseFileStream != null) databaseFileStream.Close();
             }
             if (resourceStream != null) resourceStream.Close();
@@ -44,8 +47,8 @@ namespace Volcanoes
         public static List<OzQuake.MyLayer> GetPolyLinesFromDatabase()
         {
             Console.WriteLine("GetPolyLinesFromDatabase");
-            // The cache is stored before lines are added, so a failure part-way through leaves a
-            // partly filled list cached.
+            // The cache is stored before lines are added and dropped again on a failure, so a
+            // later call loads the layers anew.
             if (myLayers != null)
                 return myLayers;
             
@@ -55,7 +58,7 @@ namespace Volcanoes
             string databasePath = GetDatabasePath();
             try
             {
-                var connection = new SQLiteConnection(databasePath, true);
+                using var connection = new SQLiteConnection(databasePath, true);
 
                 // Each layer gets its lines and each line its points by separate queries, one per
                 // layer and one per line.
@@ -85,6 +88,7 @@ namespace Volcanoes
             {
                 // Any failure yields an empty list, so the map shows no boundaries rather than
                 // crashing.
+                myLayers = null;
                 return new List<OzQuake.MyLayer>();
             }
         }

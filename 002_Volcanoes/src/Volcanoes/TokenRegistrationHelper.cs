@@ -51,19 +51,23 @@ namespace Volcanoes
 			}).Wait();
 		}
 
-		public static async Task UpdateLocationsForToken(string deviceToken, List<Location> locations)
+		/// <summary>
+		/// True when the server took the places; false without a token or when the upload fails.
+		/// </summary>
+		public static async Task<bool> UpdateLocationsForToken(string deviceToken, List<Location> locations)
 		{
 			if (string.IsNullOrEmpty(deviceToken))
-				return;
+				return false;
 
 			// The token goes straight into the path with no escaping.
 			string url = LocationUrl + string.Format("/{0}", deviceToken);
 			try
 			{
-				await RestWebService.GetDataAsync<bool>(new Uri(url), HttpMethod.Put, locations);
+				return await RestWebService.GetDataAsync<bool>(new Uri(url), HttpMethod.Put, locations);
 			}
 			catch (Exception ex)
 			{
+				return false;
 			}
 		}
 

@@ -17,7 +17,7 @@ namespace Volcanoes
 		public static void CreateTables()
 		{
 			EnsureDatabase();
-			var db = new SQLiteConnection(databaseFileName, true);
+			using var db = new SQLiteConnection(databaseFileName, true);
 			db.DropTable<Volcano>();
 			db.CreateTable<Volcano>(CreateFlags.None);
 		}
@@ -99,7 +99,8 @@ namespace Volcanoes
 			if (string.IsNullOrEmpty(sql))
 				return;
 
-			var command = new SQLiteConnection(databaseFileName, true).CreateCommand(sql);
+			using var db = new SQLiteConnection(databaseFileName, true);
+			var command = db.CreateCommand(sql);
 			try
 			{
 				command.ExecuteNonQuery();
@@ -112,7 +113,7 @@ namespace Volcanoes
 		public static List<Volcano> GetFavorites()
 		{
 			EnsureDatabase();
-			var db = new SQLiteConnection(databaseFileName, true);
+			using var db = new SQLiteConnection(databaseFileName, true);
 			string sql = "SELECT * FROM Volcano ORDER BY name;";
 			var items = db.Query<Volcano>(sql);
 
@@ -128,21 +129,21 @@ namespace Volcanoes
 		public static Volcano GetVolcanoById(int id)
 		{
 			EnsureDatabase();
-			var db = new SQLiteConnection(databaseFileName, true);
+			using var db = new SQLiteConnection(databaseFileName, true);
 			return db.Find<Volcano>(id);
 		}
 
 		public static void AddLocation(Volcano location)
 		{
 			EnsureDatabase();
-			var db = new SQLiteConnection(databaseFileName, true);
+			using var db = new SQLiteConnection(databaseFileName, true);
 			db.Insert(location, typeof(Volcano));
 		}
 
 		public static void DeleteLocation(Volcano location)
 		{
 			EnsureDatabase();
-			var db = new SQLiteConnection(databaseFileName, true);
+			using var db = new SQLiteConnection(databaseFileName, true);
 			db.Delete(location);
 		}
 	}

@@ -181,6 +181,11 @@ namespace Volcanoes
 			double toLatitude = latitude + delta;
 			double fromLongitude = longitude - delta;
 			double toLongitude = longitude + delta;
+			// A box over the 180 meridian goes on at -180, so from is positive and to negative.
+			if (toLongitude > 180)
+				toLongitude -= 360;
+			if (fromLongitude < -180)
+				fromLongitude += 360;
 
 			IEnumerable<VaacRecordItem> query = UniqueLocations.AsEnumerable();
 

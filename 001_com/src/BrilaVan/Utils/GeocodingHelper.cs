@@ -29,7 +29,7 @@ namespace BrilaVan.Utils
         public async static Task<List<SearchResult>> GetCoordinatesByName(string name)
         {
             Console.WriteLine("GeocodingHelper.GetCoordinatesByName: " + name);
-            var url = GoogleMapsUrlFactory.GetUrl(UrlType.Geocoding, name);
+            var url = GoogleMapsUrlFactory.GetUrl(UrlType.Geocoding, Uri.EscapeDataString(name));
             var result = new List<SearchResult>();
             var response = await RestWebService.GetDataAsync<GeocodingResponse.RootObject>(new Uri(url));
 

@@ -24,11 +24,12 @@ namespace com.brilavan.utils
             public void OnLocationChanged(Location location)
             {
                 // CurrentLocationAccuracy starts at int.MaxValue, so the first fix with any finite
-                // accuracy is accepted.
+                // accuracy is accepted; later ones only when they are more accurate.
                 if (location.Accuracy < CurrentLocationAccuracy)
                 {
                     CurrentLatitude = location.Latitude;
                     CurrentLongitude = location.Longitude;
+                    CurrentLocationAccuracy = (int)Math.Ceiling(location.Accuracy);
                 }
             }
 

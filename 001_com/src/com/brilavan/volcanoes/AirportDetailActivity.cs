@@ -86,9 +86,9 @@ namespace com.brilavan.volcanoes
             double dis = 0;
             DistanceHelper.CurrentMeasurementUnit(MapFragment.UseNauticalMiles, distance, ref dis);
 
-            // Only negative values keep 2 decimals; positive ones are cut down to whole units, so
+            // Distances under one unit keep 2 decimals; longer ones are cut down to whole units, so
             // 12.9 shows as 12.
-            if (dis < 0)
+            if (dis < 1)
             {
                 dis = Math.Round(dis, 2);
             }

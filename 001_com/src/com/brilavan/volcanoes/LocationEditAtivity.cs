@@ -64,12 +64,18 @@ namespace com.brilavan.volcanoes
 			// Setting InputType replaces the default flags, so the field keeps only the
 			// no-suggestions flag.
 			FindViewById<TextView> (Resource.Id.NameEditText).InputType = InputTypes.TextFlagNoSuggestions;
+			// SetContent runs again on every resume, so the handlers of the last run are taken off
+			// before they are attached again.
+			FindViewById<CheckBox>(Resource.Id.AshAlertCheck).CheckedChange -= LocationEditAtivity_CheckedChange;
 			FindViewById<CheckBox>(Resource.Id.AshAlertCheck).Checked = Location.AshAlert;
 			// The handler is attached after Checked is set, so filling in the stored value does
 			// not count as a change.
 			FindViewById<CheckBox>(Resource.Id.AshAlertCheck).CheckedChange += LocationEditAtivity_CheckedChange;
+			FindViewById<LinearLayout> (Resource.Id.AlerLevelLayout).Click -= AlerLevelLayout_Click;
 			FindViewById<LinearLayout> (Resource.Id.AlerLevelLayout).Click += AlerLevelLayout_Click;
+			FindViewById<LinearLayout> (Resource.Id.AlerSoundLayout).Click -= AlerSoundLayout_Click;
 			FindViewById<LinearLayout> (Resource.Id.AlerSoundLayout).Click += AlerSoundLayout_Click;
+			FindViewById<LinearLayout> (Resource.Id.DistanceLayout).Click -= DistanceLayout_Click;
 			FindViewById<LinearLayout> (Resource.Id.DistanceLayout).Click += DistanceLayout_Click;
 
 
@@ -108,29 +114,34 @@ namespace com.brilavan.volcanoes
 			{
 				distanceText = distanceText.Replace("km", MyApplication.AppContext.GetString(Resource.String._km));
 				distanceText = distanceText.Replace("nmi", MyApplication.AppContext.GetString(Resource.String._nmi));
-				// "nmi" must be replaced before "mi", because "mi" would also match inside "nmi"
-				// and break it.
-				distanceText = distanceText.Replace("mi", MyApplication.AppContext.GetString(Resource.String._mi));
+				// "mi" would also match inside "nmi" or its localized string, so it is only replaced
+				// when the text is not in nautical miles.
+				if (!MapFragment.UseNauticalMiles)
+					distanceText = distanceText.Replace("mi", MyApplication.AppContext.GetString(Resource.String._mi));
 			}
 			FindViewById<TextView> (Resource.Id.DistanceValueLabel).Text = distanceText;
 		}
 
 		/// <summary>
-		/// SetContent runs again on every resume to show values changed in the picker screen; each
-		/// call adds the click and check handlers once more.
+		/// SetContent runs again on every resume to show values changed in the picker screen; like
+		/// OnCreate, it does nothing without a Location.
 		/// </summary>
 		protected override void OnResume()
 		{			
-			SetContent ();
+			if (Location != null)
+				SetContent ();
 			base.OnResume();
 		}
 
 		protected override void OnPause()
 		{
 			// The name is only saved and synced on pause; nothing stores it while it is being typed.
-			Location.Name = FindViewById<TextView> (Resource.Id.NameEditText).Text;
-			LocationHelper.SetChanges ();
-			LocationHelper.SaveLocationsToSettings ();
+			if (Location != null)
+			{
+				Location.Name = FindViewById<TextView> (Resource.Id.NameEditText).Text;
+				LocationHelper.SetChanges ();
+				LocationHelper.SaveLocationsToSettings ();
+			}
 			base.OnPause();
 		}
 

@@ -171,12 +171,12 @@ namespace com.brilavan.volcanoes
             int distance = (int)items[pos];
 
             text.Text = BrilaVan.Utils.DistanceHelper.DistanceText(distance, useNauticalMiles, " " + MyApplication.AppContext.GetString(Resource.String.within));
-            // "nmi" contains "mi", so this order matters: with "mi" first, "nmi" would turn into
-            // "n" plus the miles string. Replacing "km" first could still change a localized
-            // string that contains "mi".
+            // "nmi" contains "mi", so miles are only replaced when the text is not in nautical
+            // miles, whose localized string may contain "mi" too.
             text.Text = text.Text.Replace("km", MyApplication.AppContext.GetString(Resource.String.kilometers));
             text.Text = text.Text.Replace("nmi", MyApplication.AppContext.GetString(Resource.String.nauticalMiles));
-            text.Text = text.Text.Replace("mi", MyApplication.AppContext.GetString(Resource.String.miles));
+            if (!useNauticalMiles)
+                text.Text = text.Text.Replace("mi", MyApplication.AppContext.GetString(Resource.String.miles));
             text.Text = text.Text.Replace("All Distances", MyApplication.AppContext.GetString(Resource.String.LocationDistance));
 
 
@@ -236,8 +236,9 @@ namespace com.brilavan.volcanoes
                                     raw = Resource.Raw.beep1;
                                     break;
                             }
-                            // A new player is created on each tap and is never released.
+                            // A new player is created on each tap and released when its clip ends.
                             MediaPlayer mp = MediaPlayer.Create(context, raw);
+                            mp.Completion += (sender, e) => mp.Release();
                             mp.Start();
                         }
                     }

@@ -162,10 +162,11 @@ namespace com.brilavan.volcanoes
 				if(customEditText.Text == String.Empty)
 					return;
 				
-				// TryParse sets newVal to 0 when parsing fails, so text such as "-" or "2.5"
-				// stores a distance of 0, not the -1 sentinel.
-				int newVal = -1;
-				Int32.TryParse(FindViewById<EditText> (Resource.Id.DistanceCustomValueText).Text, out newVal);
+				// Text that is no number, such as a lone "-", keeps the -1 sentinel; decimals such
+				// as "2.5" are read with a dot, as the number field types them.
+				double newVal;
+				if (!Double.TryParse(FindViewById<EditText> (Resource.Id.DistanceCustomValueText).Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out newVal))
+					newVal = -1;
 
 				if(newVal!=-1){
 					// Stored in whole km; for example 10 mi becomes about 16.09 km and is saved as

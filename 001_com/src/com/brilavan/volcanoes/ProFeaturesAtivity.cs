@@ -20,8 +20,8 @@ namespace com.brilavan.volcanoes
     public class ProFeaturesAtivity : BaseActivity, ISharedPreferencesOnSharedPreferenceChangeListener
     {
         /// <summary>
-        /// Set to the most recently created activity on every OnCreate and never cleared in this
-        /// class.
+        /// Set to the most recently created activity on every OnCreate and cleared when that
+        /// activity is destroyed.
         /// </summary>
         public static ProFeaturesAtivity Instance;
         protected override int LayoutResource
@@ -41,6 +41,13 @@ namespace com.brilavan.volcanoes
             FragmentManager.BeginTransaction().Replace(Resource.Id.content, new ProFeaturesFragment()).Commit();
             
             Instance = this;
+        }
+
+        protected override void OnDestroy()
+        {
+            if (Instance == this)
+                Instance = null;
+            base.OnDestroy();
         }
 
         public void OnSharedPreferenceChanged(ISharedPreferences sharedPreferences, string key)

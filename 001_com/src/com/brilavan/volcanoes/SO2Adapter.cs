@@ -88,9 +88,9 @@ namespace com.brilavan.volcanoes
             view.FindViewById<TextView>(Resource.Id.nameTextView).Text = item.Name;
             view.FindViewById<TextView>(Resource.Id.timeTextView).Text = item.LastReportDate.ToLocalTime().ToString("dd MMM yyyy HH:mm");
             view.FindViewById<TextView>(Resource.Id.detectedSO2TextView).Text = item.DetectedSO2InPastWeek ? MyApplication.AppContext.Resources.GetString(Resource.String.so2yes) : MyApplication.AppContext.Resources.GetString(Resource.String.so2no);
-            // Record rows hide this arrow, so a recycled row would keep it hidden; this only sets
-            // the image and never makes it visible again.
+            // Record rows hide this arrow, so a recycled row shows it again here.
             view.FindViewById<ImageView>(Resource.Id.arrowIcon).SetImageResource(Resource.Drawable.KeyboardArrowRight);
+            view.FindViewById<ImageView>(Resource.Id.arrowIcon).Visibility = ViewStates.Visible;
         }
 
         private void SetRecordContent(View view, int position)
@@ -193,9 +193,8 @@ namespace com.brilavan.volcanoes
             {
                 get
                 {
-                    // Opacity is meant to return a PixelFormat constant, so the 1 here is read
-                    // that way and not as an alpha.
-                    return 1;
+                    // A PixelFormat constant: the circle leaves the corners of its bounds clear.
+                    return (int)Format.Translucent;
                 }
             }
 

@@ -92,8 +92,9 @@ namespace com.brilavan.volcanoes
 		{
 			// Tells the list screen that the user came back from this detail view.
 			SO2ListFragment.WasBack = true;
-			// Clearing IsPlay stops the playback loop at its next one-second check.
-			IsPlay = false;
+			// Clearing IsPlay stops the playback loop at its next one-second check, and the menu
+			// shows play again.
+			ShowPlayButton ();
 			base.OnPause();
 		}
 		public override bool OnCreateOptionsMenu (IMenu menu)
@@ -105,7 +106,8 @@ namespace com.brilavan.volcanoes
 		}
 		public override bool OnOptionsItemSelected (IMenuItem item)
 		{
-			if (item.ItemId == Resource.Id.SO2RecordsPlay) {
+			// Without records there is nothing to play.
+			if (item.ItemId == Resource.Id.SO2RecordsPlay && IsDataLoaded) {
 				if (!IsPlay) {
 					StartPlayback ();
 					ShowPauseButton ();
@@ -178,9 +180,14 @@ namespace com.brilavan.volcanoes
 			}
 
 			Indicator.Visibility = ViewStates.Visible;
-			var imgBytes = await SO2Repository.GetRecordImageAsync (Items [pos].Id);
-			// Images that fail to decode leave the previous frame on screen.
-			Bitmap bitmap = BitmapFactory.DecodeByteArray (imgBytes, 0, imgBytes.Length);
+			byte[] imgBytes = null;
+			try {
+				imgBytes = await SO2Repository.GetRecordImageAsync (Items [pos].Id);
+			} catch (Exception exc) {
+				Console.WriteLine ("Failed to download SO2 image: " + exc.Message);
+			}
+			// Images that fail to download or decode leave the previous frame on screen.
+			Bitmap bitmap = imgBytes == null ? null : BitmapFactory.DecodeByteArray (imgBytes, 0, imgBytes.Length);
 			if (bitmap != null)
 				Gif.SetImageBitmap (bitmap);
 			Indicator.Visibility = ViewStates.Gone;
@@ -189,8 +196,8 @@ namespace com.brilavan.volcanoes
 			{
 				await Task.Delay (1000);
 				// Checked again after the delay because pause, a tap or leaving the screen may
-				// have cleared IsPlay.
-				if (auto && IsPlay) {
+				// have cleared IsPlay, and a playback started since may have moved on.
+				if (auto && IsPlay && currentIdx == pos) {
 					SelectRecord (pos - 1, true);
 				}
 			}
@@ -217,13 +224,14 @@ namespace com.brilavan.volcanoes
 
 		async Task LoadData()
 		{			
-			// A download failure is only logged; the dialog below is shown for that case and for
-			// an empty result.
+			// A download failure is logged and clears the records of any region shown before; the
+			// dialog below is shown for that case and for an empty result.
 			try{ 	
 				Items = await SO2Repository.GetRegionRecordsAsync(Region.Id, true);
 			}
 			catch(Exception exc) {
 				Console.WriteLine("Failed to download SO2 records: "+exc.Message);
+				Items = null;
 			}			
 			if (!IsDataLoaded)
 			{

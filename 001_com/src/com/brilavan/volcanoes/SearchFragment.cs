@@ -99,6 +99,9 @@ namespace com.brilavan.volcanoes
             // collapses, which triggers OnMenuItemActionCollapse and hides the keyboard.
             searchView.QueryTextSubmit += async (sender, e) =>
             {
+                // Handled before the first await and any return, so the SearchView never goes on
+                // to its default search.
+                e.Handled = true;
                 //Avoid multiple search calls
                 var currentTime = DateTime.Now;
                 // Drops any submit within one second of the last accepted one, e.g. a second
@@ -127,8 +130,6 @@ namespace com.brilavan.volcanoes
                     var item = menu.FindItem(Resource.Id.action_search);
                     item?.CollapseActionView();
                 }
-
-                e.Handled = true;
             };
             // Marked handled so typing does not search; only a submit does.
             searchView.QueryTextChange += (sender, e) => e.Handled = true;
@@ -152,14 +153,14 @@ namespace com.brilavan.volcanoes
             try
             {
                 //Volcanoes list from database
-                Values = AllVolcanoesRepository.GetVolcanoesByName(query);
+                var values = AllVolcanoesRepository.GetVolcanoesByName(query);
 
                 //Locations list from geocoding api
                 var locations = await GeocodingHelper.GetCoordinatesByName(query);
                 // The matches returned by GetVolcanoesByName gain the place entries added here.
                 foreach (var location in locations)
                 {
-                    Values.Add(new Volcano
+                    values.Add(new Volcano
                     {
                         Name = location.Name,
                         Latitude = location.Latitude,
@@ -168,21 +169,32 @@ namespace com.brilavan.volcanoes
                     });
                 }
 
+                // Values is only replaced with the grid's list, so taps index what is shown.
+                Values = values;
                 var grid = Activity.FindViewById<GridView>(Resource.Id.grid);
                 grid.Adapter = new TitleAdapter(Activity, Values);
             }
             catch (Exception ex)
             {
                 // Any failure, including a null result from either lookup, is only logged, and the
-                // grid keeps what it showed before.
+                // grid and Values keep what they showed before.
                 Console.WriteLine("Error searching volcanoes: " + ex.Message);
             }
         }
 
         async Task SearchLocations(string query)
         {
-            var values = await GeocodingHelper.GetCoordinatesByName(query);
-            // A null geocoding result leaves the previous Locations list and grid in place.
+            List<SearchResult> values = null;
+            try
+            {
+                values = await GeocodingHelper.GetCoordinatesByName(query);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Error searching locations: " + ex.Message);
+            }
+            // A failed lookup or a null geocoding result leaves the previous Locations list and
+            // grid in place.
             if (values == null) return;
 
             Locations = new List<Volcanoes.DataContracts.Location>();

@@ -25,7 +25,7 @@ namespace com.brilavan.volcanoes.Helpers
 
         public static Drawable GetDrawable(int id)
         {
-            if ((int)Build.VERSION.SdkInt > 19)
+            if ((int)Build.VERSION.SdkInt >= 21)
             {
                 return MyApplication.AppContext.GetDrawable(id);
             }

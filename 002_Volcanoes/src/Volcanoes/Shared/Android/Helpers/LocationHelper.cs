@@ -15,6 +15,8 @@ namespace Volcanoes.Shared.Android.Helpers
     {
         static List<Location> _locations;
         static bool _hasChanges = false;
+        // Held while the list changes or is copied, since the sync timer reads it on a pool thread.
+        static readonly object _gate = new object();
 		private static DateTime _dateSync = DateTime.MinValue;
 		private const int SyncFrequencyInSeconds = 1;
 		private const float Delta = 0.001f;
@@ -36,8 +38,8 @@ namespace Volcanoes.Shared.Android.Helpers
 			{
 				Interval = SyncFrequencyInSeconds * 1000
 			};
-			// The timer runs on a pool thread, so it reads the list while UI code may be changing
-			// it.
+			// The timer runs on a pool thread, so it reads the list under the lock that UI code
+			// takes to change it.
 			timerSync.Elapsed += (sender, e) =>
 			{
 				SendLocationsToServer();
@@ -56,7 +58,8 @@ namespace Volcanoes.Shared.Android.Helpers
             set
             {
                 _locations = value;
-                _hasChanges = SaveLocationsToSettings();
+                _hasChanges = true;
+                SaveLocationsToSettings();
             }
         }
 
@@ -84,20 +87,20 @@ namespace Volcanoes.Shared.Android.Helpers
                 location.Name = await BrilaVan.Utils.GeocodingHelper.GetLocationsByCoordinate(location.Latitude, location.Longitude);
             }
 
-            _locations.Add(location);
-            // The changed flag is set from whether the save succeeded, so a failed save also
-            // leaves the place unsynced.
-            _hasChanges = SaveLocationsToSettings();
-            return _hasChanges;
+            lock (_gate) _locations.Add(location);
+            // The changed flag is set before the save, so it is stored too and a place added just
+            // before the app closes is still sent on the next start.
+            _hasChanges = true;
+            return SaveLocationsToSettings();
         }
         public static bool RemoveLocationAt(int idx)
         {
             if (idx < 0 || idx >= Locations.Count)
                 return false;
 
-            Locations.RemoveAt(idx);
-            _hasChanges = SaveLocationsToSettings();
-            return _hasChanges;
+            lock (_gate) Locations.RemoveAt(idx);
+            _hasChanges = true;
+            return SaveLocationsToSettings();
         }
         public static bool ClearLocations()
         {
@@ -105,9 +108,9 @@ namespace Volcanoes.Shared.Android.Helpers
             if (_locations == null || _locations.Count == 0)
                 return true;
 
-            _locations.Clear();
-            _hasChanges = SaveLocationsToSettings();
-            return _hasChanges;
+            lock (_gate) _locations.Clear();
+            _hasChanges = true;
+            return SaveLocationsToSettings();
         }
 		public static void SetChanges()
 		{
@@ -116,7 +119,8 @@ namespace Volcanoes.Shared.Android.Helpers
 
 		public static bool SaveLocationsToSettings()
         {
-            string jsonLocations = JsonConvert.SerializeObject(_locations);
+            string jsonLocations;
+            lock (_gate) jsonLocations = JsonConvert.SerializeObject(_locations);
 
 			return (
 			    Settings.SetSetting("Locations", jsonLocations) &&
@@ -157,15 +161,21 @@ namespace Volcanoes.Shared.Android.Helpers
 
         private static async void SendLocationsToServer()
         {
-            // The flag is cleared only after the upload completes, so a tick during the upload can
-            // send the list again.
+            // The flag is cleared before the upload, so a change made during it is sent on a later
+            // tick; an upload that fails sets it again.
             if (!_hasChanges)
                 return;
+			_hasChanges = false;
 
             var deviceToken = com.brilavan.utils.Setting.GetSetting("RegistrationId");
-			await Task.Run(() => TokenRegistrationHelper.UpdateLocationsForToken(deviceToken, _locations));
+			List<Location> locations;
+			lock (_gate) locations = _locations.ToList();
+			if (!await Task.Run(() => TokenRegistrationHelper.UpdateLocationsForToken(deviceToken, locations)))
+			{
+				_hasChanges = true;
+				return;
+			}
 
-			_hasChanges = false;
 			_dateSync = DateTime.Now;
 			SaveLocationsToSettings();
 		}

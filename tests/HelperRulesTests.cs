@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Text.Json;
 using Android.StandIn;
 using BrilaVan.Utils;
@@ -14,7 +13,7 @@ namespace Volcanoes.Tests
 {
     public class HelperRulesTests
     {
-        static JsonElement Prefs() => JsonDocument.Parse(File.ReadAllText(Path.Combine(Host.PrefsDir, "Volcanoes.json"))).RootElement;
+        static JsonElement Prefs() => TestDevice.Prefs(Host.DataDir);
 
         [Fact]
         public void EncryptedValueLongerThan245SplitsAndJoinsAndAShorterOneClearsTheTail()

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using System.Threading;
 using Volcanoes.Device;
 using Xunit;
@@ -104,8 +103,7 @@ namespace Volcanoes.Tests
                 {
                     device.Run("row grid 0");
                     // As the next start reads it: the place is stored as not sent yet.
-                    var prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(device.DataDir, "shared_prefs", "Volcanoes.json"))).RootElement;
-                    Assert.True(prefs.GetProperty("LocationsHasChanges").GetBoolean());
+                    Assert.True(TestDevice.Prefs(device.DataDir).GetProperty("LocationsHasChanges").GetBoolean());
                     // The sync timer ticks every second, so it tries and fails while the server is down.
                     Thread.Sleep(2500);
                 });

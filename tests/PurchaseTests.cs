@@ -1,5 +1,3 @@
-using System.IO;
-using System.Text.Json;
 using Xunit;
 
 namespace Volcanoes.Tests
@@ -40,7 +38,7 @@ namespace Volcanoes.Tests
             {
                 Assert.Contains("activity SO2DetailActivity title \"Kamchatka\"", TapFirstRegion(device));
             }
-            var prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(dir, "shared_prefs", "Volcanoes.json"))).RootElement;
+            var prefs = TestDevice.Prefs(dir);
             var stored = prefs.GetProperty("DroidKeyChain_volcanoes_pro_features").GetString();
             // Hex of the wrapped value, not of the plain "True" (54727565).
             Assert.Matches("^([0-9a-f]{2})+$", stored);

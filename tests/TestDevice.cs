@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
+using System.Text.Json;
 using Volcanoes.Device;
 using Volcanoes.Services;
 using Xunit;
@@ -42,6 +43,9 @@ namespace Volcanoes.Tests
             Directory.CreateDirectory(dir);
             return dir;
         }
+
+        /// <summary>The app's stored preferences in the data folder.</summary>
+        public static JsonElement Prefs(string dataDir) => JsonDocument.Parse(File.ReadAllText(Path.Combine(dataDir, "shared_prefs", "Volcanoes.json"))).RootElement;
 
         /// <summary>A device on the data folder (a new one when none is given), started unless asked not to.</summary>
         public static DeviceHost Launch(string dataDir = null, bool start = true)

@@ -85,7 +85,6 @@ namespace Volcanoes
 						Content = httpContent
 					};
 
-					var startTime = DateTime.UtcNow;
 					using (var response = await httpClient.SendAsync(request).ConfigureAwait(false))
 					{
 						if (response.IsSuccessStatusCode)

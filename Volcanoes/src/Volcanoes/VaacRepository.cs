@@ -246,7 +246,6 @@ namespace Volcanoes
 
 		public static string GetVaacUrl(string vaac)
 		{
-			string retValue = string.Empty;
 			switch (vaac)
 			{
 				case "Anchorage":

@@ -22,11 +22,10 @@ namespace com.brilavan.utils
             adView.AdSize = Banner;
             adView.AdUnitId = "ca-app-pub-XXXXXXXXXXXXXXXX/XXXXXXXXXX";
 
-            AdView mAdView = adView;
-            mAdView.SetLayerType(Android.Views.LayerType.Software, null);
-            parent.AddView(mAdView);
+            adView.SetLayerType(Android.Views.LayerType.Software, null);
+            parent.AddView(adView);
             AdRequest.Builder builder = new AdRequest.Builder();
-            mAdView.LoadAd(builder.Build());
+            adView.LoadAd(builder.Build());
 
             // LoadAd only queues the request, so this event means a request was made, not that an
             // ad was shown.

@@ -59,7 +59,7 @@ namespace com.brilavan.volcanoes
 			FindViewById<TextView> (Resource.Id.txtLongitude).Text = longitude + " (" + lng + ")";
 
 			double elevation = 0;
-			DistanceHelper.CurrentMeasurementUnit (MapFragment.UseNauticalMiles, (double)SelectedVolcano.Elevation, ref elevation);
+			DistanceHelper.CurrentMeasurementUnit (MapFragment.UseNauticalMiles, SelectedVolcano.Elevation, ref elevation);
 			// A converted elevation of zero or below leaves the text view as the layout defines
 			// it.
 			if(elevation > 0)

@@ -111,10 +111,10 @@ namespace com.brilavan.volcanoes
 
             var item = _items[position];
 
-            string activityType = ((Context)context).Resources.GetString(Resource.String.VolcanoActivityUnknown);
+            string activityType = context.Resources.GetString(Resource.String.VolcanoActivityUnknown);
             if (item.Status == "Active This Week")
             {
-                activityType = ((Context)context).Resources.GetString(Resource.String.VolcanoActivityThisWeek);
+                activityType = context.Resources.GetString(Resource.String.VolcanoActivityThisWeek);
             }
 
             // Icon priority: the VAAC colour wins when a record exists, otherwise "Active This

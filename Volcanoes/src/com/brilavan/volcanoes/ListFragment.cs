@@ -74,7 +74,7 @@ namespace com.brilavan.volcanoes
             {
                 var count = ActiveVolcanoesRepository.ActiveVolcanoes.Count;
                 if (count > 0)
-                    ((Activity)Activity).Title += " [" + count + "]";
+                    Activity.Title += " [" + count + "]";
             }
         }
 

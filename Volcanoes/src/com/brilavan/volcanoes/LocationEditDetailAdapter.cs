@@ -200,10 +200,10 @@ namespace com.brilavan.volcanoes
                 case LocationValuesWithCustomAtivity.PresetType.LocationAlertLevel:
                     // The row position is taken as the preset index, so the order of items must
                     // match the index order the helpers use.
-                    CurrentLocation.AlertLevel = Volcanoes.Shared.iOS.AlertLevelHelper.AlertLevelByIndex((int)pos);
+                    CurrentLocation.AlertLevel = Volcanoes.Shared.iOS.AlertLevelHelper.AlertLevelByIndex(pos);
                     break;
                 case LocationValuesWithCustomAtivity.PresetType.LocationSound:
-                    CurrentLocation.Sound = AlertSoundHelper.AlertSoundFile((int)pos);
+                    CurrentLocation.Sound = AlertSoundHelper.AlertSoundFile(pos);
 
                     // Previews the chosen sound: "None" does nothing, "Vibration" vibrates for 500
                     // ms, and any other name plays a raw clip.

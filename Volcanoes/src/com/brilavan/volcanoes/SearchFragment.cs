@@ -90,7 +90,7 @@ namespace com.brilavan.volcanoes
             var searchManager = (SearchManager)Activity.GetSystemService(Context.SearchService);
 
             searchView = (SearchView)searchItem.ActionView;
-            MenuItemCompat.SetShowAsAction(searchItem, (int)MenuItemCompat.ShowAsActionIfRoom | (int)MenuItemCompat.ShowAsActionCollapseActionView);
+            MenuItemCompat.SetShowAsAction(searchItem, MenuItemCompat.ShowAsActionIfRoom | MenuItemCompat.ShowAsActionCollapseActionView);
             MenuItemCompat.SetActionView(searchItem, searchView);
             searchView.SetSearchableInfo(searchManager.GetSearchableInfo(Activity.ComponentName));
             searchView.SetIconifiedByDefault(false);

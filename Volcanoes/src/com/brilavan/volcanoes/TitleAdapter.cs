@@ -37,12 +37,12 @@ namespace com.brilavan.volcanoes
             else if (!string.IsNullOrEmpty(ActiveVolcanoesRepository.GetDescriptionIfActive(item)))
             {
                 image = Resource.Drawable.activo;
-                subtitle = ((Context)context).Resources.GetString(Resource.String.VolcanoActivityThisWeek);
+                subtitle = context.Resources.GetString(Resource.String.VolcanoActivityThisWeek);
             }
             else
             {
                 image = Resource.Drawable.inactivo;
-                subtitle = ((Context)context).Resources.GetString(Resource.String.VolcanoActivityUnknown);
+                subtitle = context.Resources.GetString(Resource.String.VolcanoActivityUnknown);
             }
 
             view.FindViewById<ImageView>(Resource.Id.imageView1).SetImageResource(image);

@@ -125,30 +125,30 @@ namespace Volcanoes
         /// </summary>
         private static string LatinToAscii(string InString)
         {
-            string NormalizeProperty = string.Empty;
+            string result = string.Empty;
             for (int i = 0; i < InString.Length; i++)
             {
                 string Letter = InString.Substring(i, 1);
                 Letter = Letter.Normalize(NormalizationForm.FormD);
                 if (Letter.Length == 1) 
-                    NormalizeProperty += Letter;
+                    result += Letter;
                 else
                 {
-                    int flag = 0;
+                    int asciiCount = 0;
                     for (int j = 0; j < Letter.Length; j++)
                     {
                         char c = Letter[j];
                         if ((int)c < 128)
                         {
-                            NormalizeProperty += c.ToString();
-                            flag++;
+                            result += c.ToString();
+                            asciiCount++;
                         }
                     }
-                    if (flag == 0) 
-                        NormalizeProperty += InString.Substring(i, 1);
+                    if (asciiCount == 0) 
+                        result += InString.Substring(i, 1);
                 }
             }
-            return NormalizeProperty;
+            return result;
         }
 
         /// <summary>
@@ -248,8 +248,8 @@ namespace Volcanoes
             {
                 try
                 {
-					List<Airport> _airports = GetAirportsOnPage(page);
-                    airports.AddRange(_airports);
+					List<Airport> pageAirports = GetAirportsOnPage(page);
+                    airports.AddRange(pageAirports);
                 }
                 catch(Exception ex)
                 {
@@ -396,20 +396,20 @@ namespace Volcanoes
         }
 
         /// <summary>
-        /// Returns the first capture group of match number num, or null when there are not that
+        /// Returns the first capture group of the match at index, or null when there are not that
         /// many matches.
         /// </summary>
-        private static string GetMatchedTextExt(string text, string pattern, int num = 0)
+        private static string GetMatchedTextExt(string text, string pattern, int index = 0)
         {
-            MatchCollection match = Regex.Matches(text, pattern);
+            MatchCollection matches = Regex.Matches(text, pattern);
 
-            if (match == null || num >= match.Count)
+            if (matches == null || index >= matches.Count)
                 return null;
 
             string result = null;
-            if (match[num].Groups [1].Success) 
+            if (matches[index].Groups [1].Success) 
             {
-                result = match[num].Groups [1].Value;
+                result = matches[index].Groups [1].Value;
             }
             return result;
         }

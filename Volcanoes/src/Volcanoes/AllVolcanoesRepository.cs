@@ -60,9 +60,9 @@ namespace Volcanoes
 			{
 				try
 				{
-					var str = Volcanoes.AllVolcanoesRepository.GetDatabasePath();
+					var databasePath = Volcanoes.AllVolcanoesRepository.GetDatabasePath();
 					// Opened read-write, so UpdateDatabase can add volcanoes through this connection.
-					_connection = new SQLiteConnection(str, SQLiteOpenFlags.ReadWrite, true);
+					_connection = new SQLiteConnection(databasePath, SQLiteOpenFlags.ReadWrite, true);
 				}
 				catch(Exception)
 				{
@@ -73,8 +73,8 @@ namespace Volcanoes
 		static public void UpdateDatabase()
         {
             var missing = new System.Collections.Generic.List<Volcano>();
-            var volcanoesD = GetDiscoveryVolcanoes();
-            foreach (var v in volcanoesD)
+            var discoveryVolcanoes = GetDiscoveryVolcanoes();
+            foreach (var v in discoveryVolcanoes)
             {
                 // A volcano whose coordinates did not parse stays at 0,0 and is skipped.
                 if (v.Latitude != 0 || v.Longitude != 0)
@@ -139,30 +139,30 @@ namespace Volcanoes
 
         private static string LatinToAscii(string InString)
         {
-            string NormalizeProperty = string.Empty;
+            string result = string.Empty;
             for (int i = 0; i < InString.Length; i++)
             {
                 string Letter = InString.Substring(i, 1);
                 Letter = Letter.Normalize(System.Text.NormalizationForm.FormD);
                 if (Letter.Length == 1) 
-                    NormalizeProperty += Letter;
+                    result += Letter;
                 else
                 {
-                    int flag = 0;
+                    int asciiCount = 0;
                     for (int j = 0; j < Letter.Length; j++)
                     {
                         char c = Letter[j];
                         if ((int)c < 128)
                         {
-                            NormalizeProperty += c.ToString();
-                            flag++;
+                            result += c.ToString();
+                            asciiCount++;
                         }
                     }
-                    if (flag == 0) 
-                        NormalizeProperty += InString.Substring(i, 1);
+                    if (asciiCount == 0) 
+                        result += InString.Substring(i, 1);
                 }
             }
-            return NormalizeProperty;
+            return result;
         }
 
         /// <summary>

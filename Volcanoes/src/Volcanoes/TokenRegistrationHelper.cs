@@ -18,14 +18,14 @@ namespace Volcanoes
 
 		private const string ApiUrl = "https://eruption-alerts.example/api";
 
-		public static void Register(List<string> channel, string token, string plt, string send = null)
+		public static void Register(List<string> channel, string token, string platform, string senderId = null)
 		{
 			RegisterDeviceRequest req = new RegisterDeviceRequest
 			{
 				deviceToken = token,
-				platform = plt,
+				platform = platform,
 				segment = channel,
-				senderId = send
+				senderId = senderId
 			};
 
 			// Blocks until the POST completes. The request is posted with no segment when
@@ -36,13 +36,13 @@ namespace Volcanoes
 			}).Wait();
 		}
 
-		public static void Unregister(string token, string plt, string send = null)
+		public static void Unregister(string token, string platform, string senderId = null)
 		{
 			RegisterDeviceRequest req = new RegisterDeviceRequest
 			{
 				deviceToken = token,
-				platform = plt,
-				senderId = send
+				platform = platform,
+				senderId = senderId
 			};
 
 			Task.Run(async () =>

@@ -118,30 +118,30 @@ namespace Volcanoes
 			}
 			if (res != null && res.Count > 0)
 			{
-				foreach (var i in res)
+				foreach (var record in res)
 				{
-					Area a1 = GetArea1(i.ObsVaCldArea);
-					Area a2 = GetArea1(i.ObsVaCld6HrsArea);
-					Area a3 = GetArea1(i.ObsVaCld12HrsArea);
-					Area a4 = GetArea1(i.ObsVaCld18HrsArea);
+					Area obsVaCldArea = GetArea(record.ObsVaCldArea);
+					Area obsVaCld6HrsArea = GetArea(record.ObsVaCld6HrsArea);
+					Area obsVaCld12HrsArea = GetArea(record.ObsVaCld12HrsArea);
+					Area obsVaCld18HrsArea = GetArea(record.ObsVaCld18HrsArea);
 					var loc = new VaacRecordItem
 					{
-						ObjectId = i.ObjectId,
-						Received = i.Received,
-						Volcano = i.Volcano,
-						Area = i.Area,
-						Rmk = i.Rmk,
-						VA = i.VA,
-						PsnCoord = new LatLon { Latitude = i.PsnCoord.Latitude , Longitude = i.PsnCoord.Longitude },
-						AviationColorCode = i.AviationColorCode,
-						EruptionDetails = i.EruptionDetails,
-						Vaac = i.Vaac,
-						InfoSource = i.InfoSource,
-						Data = i.Data,
-						ObsVaCldArea = a1,
-						ObsVaCld6HrsArea = a2,
-						ObsVaCld12HrsArea = a3,
-						ObsVaCld18HrsArea = a4
+						ObjectId = record.ObjectId,
+						Received = record.Received,
+						Volcano = record.Volcano,
+						Area = record.Area,
+						Rmk = record.Rmk,
+						VA = record.VA,
+						PsnCoord = new LatLon { Latitude = record.PsnCoord.Latitude , Longitude = record.PsnCoord.Longitude },
+						AviationColorCode = record.AviationColorCode,
+						EruptionDetails = record.EruptionDetails,
+						Vaac = record.Vaac,
+						InfoSource = record.InfoSource,
+						Data = record.Data,
+						ObsVaCldArea = obsVaCldArea,
+						ObsVaCld6HrsArea = obsVaCld6HrsArea,
+						ObsVaCld12HrsArea = obsVaCld12HrsArea,
+						ObsVaCld18HrsArea = obsVaCld18HrsArea
 					};
 					Locations.Add(loc);
 				}
@@ -229,19 +229,19 @@ namespace Volcanoes
 			Console.WriteLine("Got unique locations: " + UniqueLocations.Count.ToString());
 		}
 
-		static Area GetArea1(List<VaacParser.LatLon> points)
+		static Area GetArea(List<VaacParser.LatLon> points)
 		{
-			Area a1 = new Area();
-			a1.Points = new List<LatLon>();
+			Area area = new Area();
+			area.Points = new List<LatLon>();
 			// points must not be null, or this throws a NullReferenceException.
 			foreach (var p in points)
 			{
 				LatLon l = new LatLon();
 				l.Latitude = p.Latitude;
 				l.Longitude = p.Longitude;
-				a1.Points.Add(l);
+				area.Points.Add(l);
 			}
-			return a1;
+			return area;
 		}
 
 		public static string GetVaacUrl(string vaac)

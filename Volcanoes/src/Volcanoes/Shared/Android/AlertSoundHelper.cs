@@ -27,7 +27,7 @@ namespace Volcanoes.Shared.Android
 
 		public static void SetVibration(Context appContext)
 		{
-			var v = appContext.GetSystemService("vibrator");
+			var vibrator = appContext.GetSystemService("vibrator");
 
 			// Removing "Vibration" shifts the index of every later sound down by one, so stored
 			// indices from before this call no longer match.

@@ -43,7 +43,7 @@ namespace com.brilavan.utils
                 // it as midnight of that day.
                 Setting.SetSetting(LAST_CHECKED_DATE, DateTime.Now.ToString("dd MMM yyyy"));
 
-                ThreadPool.QueueUserWorkItem(a =>
+                ThreadPool.QueueUserWorkItem(state =>
                 {
                     NagMessageResponse response = SystemServiceHelper.GetNagMessageRest(applicationId, lastCheckedDate);
                     if (response != null)
@@ -64,9 +64,9 @@ namespace com.brilavan.utils
             {
                 FlurryAgent.LogEvent("Displayed nag message");
 
-                Action<bool> selectAction = new Action<bool>(delegate (bool flag)
+                Action<bool> selectAction = new Action<bool>(delegate (bool ok)
                 {
-                    if (flag)
+                    if (ok)
                     {
                         if (string.IsNullOrEmpty(link))
                         {

@@ -123,16 +123,16 @@ namespace com.brilavan.volcanoes
 
 			FindViewById<TextView> (Resource.Id.CurrentItemTitle).Text =  MyApplication.AppContext.GetString(Resource.String.ShowAlertDistanceTitle);
 
-			var nauticalConvert = MapFragment.UseNauticalMiles;
-			double ret = 0;
-			// ret receives Item.Distance in the current display unit and fills the custom field
-			// below when the stored value matches no preset.
-			DistanceHelper.CurrentMeasurementUnit (nauticalConvert, Item.Distance, ref ret);
+			var useNauticalMiles = MapFragment.UseNauticalMiles;
+			double distanceInCurrentUnit = 0;
+			// distanceInCurrentUnit receives Item.Distance in the current display unit and fills the
+			// custom field below when the stored value matches no preset.
+			DistanceHelper.CurrentMeasurementUnit (useNauticalMiles, Item.Distance, ref distanceInCurrentUnit);
 			FindViewById<TextView> (Resource.Id.DistanceCustomValueHeader).Text =  MyApplication.AppContext.GetString(Resource.String.ShowCustomValueTitle) + " (" + MainHelper.GetCurrentMeasurement() + ")";
 			EditText customEditText = FindViewById<EditText> (Resource.Id.DistanceCustomValueText);
 
 			GridView grid =  FindViewById<GridView> (Resource.Id.CurrentItemGrid);
-			var adapter = new LocationEditDetailAdapter (this, DistanceHelper.Distances (nauticalConvert).Cast<object>().ToList(), CurrentType);
+			var adapter = new LocationEditDetailAdapter (this, DistanceHelper.Distances (useNauticalMiles).Cast<object>().ToList(), CurrentType);
 			// Picking a preset clears the custom text so the two never show different values; the
 			// TextChanged handler returns early on empty text.
 			adapter.EnumValueSelected += delegate {
@@ -144,7 +144,7 @@ namespace com.brilavan.volcanoes
 			// The distance counts as custom unless it equals one of the presets for the current
 			// unit.
 			bool isCustomValue = true;
-			foreach (var itm in DistanceHelper.Distances(nauticalConvert))
+			foreach (var itm in DistanceHelper.Distances(useNauticalMiles))
 			{
 				if(itm == Item.Distance)
 				{
@@ -153,7 +153,7 @@ namespace com.brilavan.volcanoes
 			}
 
 			if(isCustomValue)
-			customEditText.Text = Math.Round(ret).ToString ();
+			customEditText.Text = Math.Round(distanceInCurrentUnit).ToString ();
 				
 			customEditText.InputType = Android.Text.InputTypes.ClassNumber| Android.Text.InputTypes.NumberFlagSigned| Android.Text.InputTypes.NumberFlagDecimal;
 
@@ -171,7 +171,7 @@ namespace com.brilavan.volcanoes
 				if(newVal!=-1){
 					// Stored in whole km; for example 10 mi becomes about 16.09 km and is saved as
 					// 16.
-					Item.Distance = (int)(Math.Round(DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(nauticalConvert, newVal)));
+					Item.Distance = (int)(Math.Round(DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(useNauticalMiles, newVal)));
 				}
 				// Static flag shared with the adapter so the grid stops marking a preset as
 				// selected.

@@ -21,7 +21,7 @@ namespace com.brilavan.volcanoes
 		/// </summary>
 		public static Boolean IsChangeState;
 
-		int lasPos =  - 1;
+		int lastPosition =  - 1;
 		public event Action ItemDelete;
 		public LocationsAdapter(Activity c, List<Location> items):base()
 		{
@@ -88,7 +88,7 @@ namespace com.brilavan.volcanoes
 			var tag = (sender as View).Tag;
 			if (tag == null)
 				return;
-			lasPos = (int)tag;
+			lastPosition = (int)tag;
 			// The tag is the position at the time the row was drawn; NotifyDataSetChanged redraws
 			// the rows so their tags match the list after the removal.
 			LocationHelper.RemoveLocationAt((int)tag);

@@ -111,8 +111,8 @@ namespace com.brilavan.volcanoes
 
             if (item.ItemId == Resource.Id.action_addLocation)
             {
-                Intent editLocationActivity = new Intent(Context, typeof(LocationSearchActivity));
-                StartActivity(editLocationActivity);
+                Intent searchLocationActivity = new Intent(Context, typeof(LocationSearchActivity));
+                StartActivity(searchLocationActivity);
                 return base.OnOptionsItemSelected(item);
             }
 

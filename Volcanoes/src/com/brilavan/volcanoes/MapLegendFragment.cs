@@ -120,8 +120,8 @@ namespace com.brilavan.volcanoes
 
 			};
             
-			var gridView = view.FindViewById<GridView> (Resource.Id.EarthquakesGridView);
-			gridView.Adapter = new ImageAdapter (Activity, items);
+			var earthquakesGridView = view.FindViewById<GridView> (Resource.Id.EarthquakesGridView);
+			earthquakesGridView.Adapter = new ImageAdapter (Activity, items);
 
 			items = new List<NameAndImage> {
 				new NameAndImage { Name = Resources.GetString (Resource.String.CinderCone), Image = Resource.Drawable.cinder },
@@ -133,8 +133,8 @@ namespace com.brilavan.volcanoes
 				new NameAndImage { Name = Resources.GetString (Resource.String.InfoLayer_Ash_Name), Image = Resource.Drawable.ic_ic_cloud }
 			};
              
-			var gridView2 = view.FindViewById<GridView> (Resource.Id.FeatureGridView);
-			gridView2.Adapter = new ImageAdapter (Activity, items);
+			var featureGridView = view.FindViewById<GridView> (Resource.Id.FeatureGridView);
+			featureGridView.Adapter = new ImageAdapter (Activity, items);
 
 			// These colour entries describe the icons the list picks from a VAAC record's aviation
 			// colour code.
@@ -159,10 +159,10 @@ namespace com.brilavan.volcanoes
 			var flagGridView = view.FindViewById<GridView> (Resource.Id.FlagGridView);
 			flagGridView.Adapter = new ImageAdapter (Activity, items);
 
-			var c = view.FindViewById<Button> (Resource.Id.btnClose);
+			var closeButton = view.FindViewById<Button> (Resource.Id.btnClose);
 			// Tapping outside also closes the dialog because SetCanceledOnTouchOutside is on; this
 			// button is the explicit way to close it.
-			c.Click += (a, b) => {
+			closeButton.Click += (sender, e) => {
 				Dismiss ();
 			};
 			return view;

@@ -77,11 +77,11 @@ namespace com.brilavan.volcanoes
             {
                 var prefs = MyApplication.AppContext.GetPrefs();
 
-                var noticalFeet = (CheckBoxPreference)FindPreference("nautical_miles");
+                var nauticalMilesPreference = (CheckBoxPreference)FindPreference("nautical_miles");
                 // Removing before adding keeps exactly one handler, even though SetContent runs
                 // again on each toggle.
-                noticalFeet.PreferenceChange -= NauticalPreference_PreferenceChange;
-                noticalFeet.PreferenceChange += NauticalPreference_PreferenceChange;
+                nauticalMilesPreference.PreferenceChange -= NauticalPreference_PreferenceChange;
+                nauticalMilesPreference.PreferenceChange += NauticalPreference_PreferenceChange;
 
                 var radiiCount = (ListPreference)FindPreference("rings_count");
                 radiiCount.OnPreferenceChangeListener = new PreferenceChangedListener();
@@ -142,22 +142,22 @@ namespace com.brilavan.volcanoes
                 }
 
                 var ringsRadiusPreference = (ListPreference)FindPreference("rings_min_radius");
-                int value1 = 0;
-                double value2 = 0;
+                int radius = 0;
+                double radiusInKm = 0;
                 double distanceInCurrenyMeasurementUnits = 0;
 
                 // The number is the text before the first space of
                 // MapFragment.RingsDistanceRaduis, so "10 mi" gives 10. A parse failure leaves
-                // value1 at 0.
+                // radius at 0.
                 if (ringsRadiusPreference.Value != null)
                 {
                     try
                     {
                         var idx = MapFragment.RingsDistanceRaduis.Trim().IndexOf(" ");
                         if (idx > 0)
-                            value1 = Convert.ToInt32(MapFragment.RingsDistanceRaduis.Remove(idx), CultureInfo.InvariantCulture);
+                            radius = Convert.ToInt32(MapFragment.RingsDistanceRaduis.Remove(idx), CultureInfo.InvariantCulture);
                         else
-                            value1 = Convert.ToInt32(MapFragment.RingsDistanceRaduis, CultureInfo.InvariantCulture);
+                            radius = Convert.ToInt32(MapFragment.RingsDistanceRaduis, CultureInfo.InvariantCulture);
                     }
                     catch
                     {
@@ -166,15 +166,15 @@ namespace com.brilavan.volcanoes
                     // "nmi" is tested before "mi" because "nmi" also contains "mi". A value with
                     // neither suffix is taken as kilometers.
                     if (ringsRadiusPreference.Value.Contains("nmi"))
-                        value2 = DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(true, value1);
+                        radiusInKm = DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(true, radius);
                     else if (ringsRadiusPreference.Value.Contains("mi"))
-                        value2 = DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(false, value1);
+                        radiusInKm = DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(false, radius);
                     else
-                        value2 = value1;
+                        radiusInKm = radius;
 
                     // Kilometers are converted to the current unit and rounded. The stored value
                     // gets the new unit suffix, so the next pass parses it correctly.
-                    DistanceHelper.CurrentMeasurementUnit(useNauticalmiles, value2, ref distanceInCurrenyMeasurementUnits);
+                    DistanceHelper.CurrentMeasurementUnit(useNauticalmiles, radiusInKm, ref distanceInCurrenyMeasurementUnits);
                     var strMeasure = MeasurementHelper.GetCurrentMeasurementUnitAsText(useNauticalmiles);
 
                     ringsRadiusPreference.Summary = ((int)Math.Round(distanceInCurrenyMeasurementUnits)) + " " + strMeasure;

@@ -198,13 +198,13 @@ namespace com.brilavan.volcanoes
             if (values == null) return;
 
             Locations = new List<Volcanoes.DataContracts.Location>();
-            foreach (var ubicacion in values)
+            foreach (var searchResult in values)
             {
                 var location = new Volcanoes.DataContracts.Location
                 {
-                    Name = ubicacion.Name,
-                    Latitude = ubicacion.Latitude,
-                    Longitude = ubicacion.Longitude
+                    Name = searchResult.Name,
+                    Latitude = searchResult.Latitude,
+                    Longitude = searchResult.Longitude
                 };
                 Locations.Add(location);
             }

@@ -86,12 +86,12 @@ namespace Volcanoes.Tests
             double value = 0;
             DistanceHelper.CurrentMeasurementUnit(true, 18.52, ref value);
             Assert.Equal(10, value, 6);
-            Assert.Equal(18.52, DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(true, 10), 6);
+            Assert.Equal(18.52, DistanceHelper.DistanceInKmFromCurrentMeasurementUnits(true, 10), 6);
             InCulture("en-US", () =>
             {
                 DistanceHelper.CurrentMeasurementUnit(false, 16.09344, ref value);
                 Assert.Equal(10, value, 6);
-                Assert.Equal(16.09344, DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(false, 10), 6);
+                Assert.Equal(16.09344, DistanceHelper.DistanceInKmFromCurrentMeasurementUnits(false, 10), 6);
             });
             foreach (var culture in new[] { "fr-FR", "en-US" })
                 InCulture(culture, () =>

@@ -56,7 +56,7 @@ namespace BrilaVan.Utils
             result = km / KmPerCurrentUnit(useNauticalMiles);
         }
 
-        public static double DistanceInInKmFromCurrentMeasurementUnits(bool useNauticalMiles, double value)
+        public static double DistanceInKmFromCurrentMeasurementUnits(bool useNauticalMiles, double value)
         {
             return value * KmPerCurrentUnit(useNauticalMiles);
         }
@@ -79,7 +79,7 @@ namespace BrilaVan.Utils
             var result = new List<int>();
             foreach (var preset in DistancePresets)
             {
-                result.Add((int)Math.Round(DistanceInInKmFromCurrentMeasurementUnits(useNauticalMiles, preset)));
+                result.Add((int)Math.Round(DistanceInKmFromCurrentMeasurementUnits(useNauticalMiles, preset)));
             }
             result.Add(AllDistances);
             return result;

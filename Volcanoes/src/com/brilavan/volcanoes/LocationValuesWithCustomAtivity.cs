@@ -171,7 +171,7 @@ namespace com.brilavan.volcanoes
 				if(newVal!=-1){
 					// Stored in whole km; for example 10 mi becomes about 16.09 km and is saved as
 					// 16.
-					Item.Distance = (int)(Math.Round(DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(useNauticalMiles, newVal)));
+					Item.Distance = (int)(Math.Round(DistanceHelper.DistanceInKmFromCurrentMeasurementUnits(useNauticalMiles, newVal)));
 				}
 				// Static flag shared with the adapter so the grid stops marking a preset as
 				// selected.

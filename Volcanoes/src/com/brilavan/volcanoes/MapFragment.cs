@@ -60,7 +60,7 @@ namespace com.brilavan.volcanoes
         }
 
         // The stored ring radius with its unit, e.g. "10 mi"; with none stored, 10 km in the current unit.
-        public static string RingsDistanceRaduis
+        public static string RingsDistanceRadius
         {
             get
             {
@@ -266,12 +266,12 @@ namespace com.brilavan.volcanoes
             int count = LeadingNumber(MyApplication.AppContext.GetPrefs().GetString("rings_count", null), 5);
 
             // "nmi" is tested before "mi", which it contains; a value with neither is in kilometres.
-            var radius = RingsDistanceRaduis;
+            var radius = RingsDistanceRadius;
             double km = LeadingNumber(radius, 10);
             if (radius.Contains("nmi"))
-                km = DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(true, km);
+                km = DistanceHelper.DistanceInKmFromCurrentMeasurementUnits(true, km);
             else if (radius.Contains("mi"))
-                km = DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(false, km);
+                km = DistanceHelper.DistanceInKmFromCurrentMeasurementUnits(false, km);
 
             for (int i = 1; i <= count; i++)
                 rings.Add(map.AddCircle(new CircleOptions().InvokeCenter(center).InvokeRadius(i * km * 1000).InvokeStrokeColor(RingsColor)));

@@ -147,17 +147,17 @@ namespace com.brilavan.volcanoes
                 double distanceInCurrenyMeasurementUnits = 0;
 
                 // The number is the text before the first space of
-                // MapFragment.RingsDistanceRaduis, so "10 mi" gives 10. A parse failure leaves
+                // MapFragment.RingsDistanceRadius, so "10 mi" gives 10. A parse failure leaves
                 // radius at 0.
                 if (ringsRadiusPreference.Value != null)
                 {
                     try
                     {
-                        var idx = MapFragment.RingsDistanceRaduis.Trim().IndexOf(" ");
+                        var idx = MapFragment.RingsDistanceRadius.Trim().IndexOf(" ");
                         if (idx > 0)
-                            radius = Convert.ToInt32(MapFragment.RingsDistanceRaduis.Remove(idx), CultureInfo.InvariantCulture);
+                            radius = Convert.ToInt32(MapFragment.RingsDistanceRadius.Remove(idx), CultureInfo.InvariantCulture);
                         else
-                            radius = Convert.ToInt32(MapFragment.RingsDistanceRaduis, CultureInfo.InvariantCulture);
+                            radius = Convert.ToInt32(MapFragment.RingsDistanceRadius, CultureInfo.InvariantCulture);
                     }
                     catch
                     {
@@ -166,9 +166,9 @@ namespace com.brilavan.volcanoes
                     // "nmi" is tested before "mi" because "nmi" also contains "mi". A value with
                     // neither suffix is taken as kilometers.
                     if (ringsRadiusPreference.Value.Contains("nmi"))
-                        radiusInKm = DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(true, radius);
+                        radiusInKm = DistanceHelper.DistanceInKmFromCurrentMeasurementUnits(true, radius);
                     else if (ringsRadiusPreference.Value.Contains("mi"))
-                        radiusInKm = DistanceHelper.DistanceInInKmFromCurrentMeasurementUnits(false, radius);
+                        radiusInKm = DistanceHelper.DistanceInKmFromCurrentMeasurementUnits(false, radius);
                     else
                         radiusInKm = radius;
 

@@ -25,7 +25,7 @@ namespace com.brilavan.volcanoes.Helpers
 
         public static Drawable GetDrawable(int id)
         {
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 return MyApplication.AppContext.GetDrawable(id);
             }

@@ -94,14 +94,14 @@ namespace com.brilavan.volcanoes.Helpers
             CreateNotificationChannel(channelId, sound, defaultSoundUri, channelName, message);
 
             var defaultIconId = Resource.Mipmap.Icon;
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 defaultIconId = Resource.Drawable.ic_small_icon;
             }
             var color = Color.Rgb(113, 168, 1);
             var notif = new NotificationCompat.Builder(this, channelId).SetSmallIcon(defaultIconId).SetColor((int)color).SetContentTitle(title).SetContentText(message).SetAutoCancel(true).SetContentIntent(pendingIntent).Build();
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 Manager.Notify(NOTIFICATION_ID, notif);
             }
@@ -181,7 +181,7 @@ namespace com.brilavan.volcanoes.Helpers
 
         void CreateNotificationChannel(string channelId, string soundValue, Uri soundUri, string channelName, string desc)
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt < 26)
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 //Notification channels apply to API 26 and above
                 return;

@@ -15,18 +15,6 @@ namespace BrilaVan.Utils
 			}
 		}
 
-        public static bool UsePaidService1
-        {
-            get
-            {
-                return _usePaidService;
-            }
-            set
-            {
-                _usePaidService = value;
-            }
-        }
-
 		static Keys MyKeys = new Keys {
             PlacesAPIServerKey = "YOUR_PLACES_API_KEY",
             GeocodingAPIServerKey = "YOUR_GEOCODING_API_KEY",
